@@ -47,7 +47,7 @@ namespace MatchRemoveGame2NameSpace
 
             int LoadSong(string songContent);
 
-            void PlaySound(int soundID, float volume, float pan, bool allowQueue, bool mustPlayNow);
+            void PlaySound(int soundID, float volume, float pan, bool allowQueue = false, bool mustPlayNow = true);
 
             void PlaySong(int songID, bool repeating, bool restart);
 

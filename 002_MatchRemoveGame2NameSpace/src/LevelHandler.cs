@@ -1,5 +1,6 @@
 using System;
 using MatchRemoveGame2NameSpace.Screens;
+using GamePlayScreen = MatchRemoveGame2NameSpace.Screens.GamePlayScreen;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
@@ -118,7 +119,7 @@ namespace MatchRemoveGame2NameSpace
 				{
 						switch (packNum) {
 						case 1 :
-								return Localization.String_Pack_RumilusOffice;
+								return Localization.String_Pack_RenlevanOffice;
 						case 2 :
 								return Localization.String_Pack_LazyLab;
 						case 3 :
@@ -128,7 +129,7 @@ namespace MatchRemoveGame2NameSpace
 						case 5 :
 								return Localization.String_Pack_FunnyForester;
 						case 6 :
-								return Localization.String_Pack_RumilusRoyale;
+								return Localization.String_Pack_RenlevanRoyale;
 						default:
 								return " ";
 						}

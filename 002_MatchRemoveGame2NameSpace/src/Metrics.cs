@@ -38,7 +38,7 @@ namespace MatchRemoveGame2NameSpace
         private void Azure_DoGeneratePlayerID()
         {
             var request = new CommonWebRequest();
-            string url = "https://game-metrics.example/tables/player";
+            string url = (Environment.GetEnvironmentVariable("METRICS_SERVER_URL") ?? "https://game-metrics.example") + "/tables/player";
             string post_data = "{\"name\":\"player\", \"playtimes\": 0, \"platform\":\"Android\"}";
             request.RequestSuccessful += new WebRequestHandler(Createplayer_RequestSuccessful);
             request.RequestFailed += new WebRequestHandler(Createplayer_RequestFailed);
@@ -54,7 +54,7 @@ namespace MatchRemoveGame2NameSpace
             {
                 var request = new CommonWebRequest();
                 // PATCH to the row addressed by the stored id changes only the playtimes field.
-                string url = "https://game-metrics.example/tables/player/" + playerID.ToString();
+                string url = (Environment.GetEnvironmentVariable("METRICS_SERVER_URL") ?? "https://game-metrics.example") + "/tables/player/" + playerID.ToString();
                 string post_data = "{\"playtimes\": " + _levelHandler.getScoreList().totalPlayed.ToString() + "}";
                 request.RequestSuccessful += new WebRequestHandler(Updateplayer_RequestSuccessful);
                 request.RequestFailed += new WebRequestHandler(Updateplayer_RequestFailed);

@@ -592,10 +592,10 @@ namespace MatchRemoveGame2NameSpace
             spriteBatch_back.Draw(backgroundTexture, fullscreen, new Rectangle(0, 0, backgroundTexture.Width, backgroundTexture.Height), Color.White, 0, Vector2.Zero, SpriteEffects.None, 1);
             spriteBatch_back.End();
 
-            // FrontToBack sorting makes each sprite's layer depth decide overlap; the banner at
-            // 0.2 is drawn beneath anything with a higher depth.
+            // BackToFront sorting makes each sprite's layer depth decide overlap; the banner at
+            // 0.2 is drawn over anything with a higher depth, as in the credits.
             spriteBatch.Begin(
-                SpriteSortMode.FrontToBack,
+                SpriteSortMode.BackToFront,
                 BlendState.NonPremultiplied,
                 null,
                 null,

@@ -1,11 +1,9 @@
 using Android.App;
 using Android.Content;
-using Android.Graphics;
 using Android.Net;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;

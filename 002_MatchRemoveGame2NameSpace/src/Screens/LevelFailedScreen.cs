@@ -67,7 +67,7 @@ namespace MatchRemoveGame2NameSpace.Screens
                 return;
             }
             // Otherwise shows the purchase screen for unlimited hints.
-            ScreenManager.AddScreen(new PurchaseScreen(null, true, PurchaseScreen.PurchaseType.UnlimitedHints), ControllingPlayer);
+            ScreenManager.AddScreen(new PurchaseScreen(purchaseExit, true, PurchaseScreen.PurchaseType.UnlimitedHints), ControllingPlayer);
         }
 
         void replayButton_Tapped(object sender, EventArgs e)

@@ -13,13 +13,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
-using OneButtonLib;
 using PurchaseManagement;
 using GameStateManagement;
 #endregion
 
 using MatchRemoveGame2NameSpace;
-using MatchRemoveGame2NameSpace.Services;
 using MatchRemoveGame2NameSpace.Screens.GamePlayScreen;
 
 namespace MatchRemoveGame2NameSpace.Screens

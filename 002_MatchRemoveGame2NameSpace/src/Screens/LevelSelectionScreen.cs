@@ -15,7 +15,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using GameStateManagement;
 using MatchRemoveGame2NameSpace;
-using MatchRemoveGame2NameSpace.Services;
 using MatchRemoveGame2NameSpace.Screens.GamePlayScreen;
 using PurchaseManagement;
 #endregion

@@ -8,7 +8,6 @@ using GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -23,6 +22,9 @@ namespace MatchRemoveGame2NameSpace.Screens
     class StoreScreen : PhoneMenuScreen
     {
         #region Fields
+        const int START_BUTTON_DISTANCE = 140;
+        const int SOURCE_BACKGROUND_WIDTH_MENU = 480;
+        const int SOURCE_BACKGROUND_HEIGHT_MENU = 800;
         Texture2D backgroundTexture;
         Texture2D signTexture;
         Texture2D buttonBackground;
@@ -381,7 +383,8 @@ namespace MatchRemoveGame2NameSpace.Screens
                     {
                         price = ValidatePriceString(priceFont, productData.productPrice);
                         fullGamePrice = price;
-                        fullGameButton.SetPrice(price, priceFont, priceColor);
+                        if (fullGameButton != null)
+                            fullGameButton.SetPrice(price, priceFont, priceColor);
                     }
                     else if (productData.productID == "unlimitedhints")
                     {

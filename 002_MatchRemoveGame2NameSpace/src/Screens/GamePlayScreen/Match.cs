@@ -3,7 +3,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using FarseerPhysics;
@@ -98,6 +97,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             selectedTexture = matchSelectedTexture;
             shadowTexture = matchShadowTexture;
             burnTexture = burnedTexture;
+            anim_end_event = null;
             anim_end_event += burnedEventHandler;
             this.hint = hint;
 

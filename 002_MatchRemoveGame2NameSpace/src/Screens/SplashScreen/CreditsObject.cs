@@ -129,7 +129,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                     texture = new Texture2D[1];
                     shadowTexture = new Texture2D[1];
                     texture[0] = content.Load<Texture2D>("graphics/test_tube_cyan");
-                    shadowTexture[0] = content.Load<Texture2D>("graphics/test_tube_cyan");
+                    shadowTexture[0] = content.Load<Texture2D>("graphics/test_tube_shadow");
                     width = texture[0].Width;
                     break;
 
@@ -591,9 +591,8 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
             body.UserData = this;
 
             body.SetTransform(Global.ToMeter(position), rotation);
-            // The body starts as kinematic, so gravity does not pull it. It moves only through the
-            // position and velocities that are set on it, until its type is changed elsewhere.
-            body.BodyType = BodyType.Kinematic;
+            // The body is dynamic, so gravity pulls it down into view and onto the floor.
+            body.BodyType = BodyType.Dynamic;
         }
 
 
