@@ -78,7 +78,7 @@ namespace MatchRemoveGame2NameSpace
             // The tray is drawn under the box and slides out of its top edge by up to 40 pixels.
             if (openAmount > 0)
             {
-                Vector2 trayOffset = Vector2.Transform(new Vector2(0, -40 * openAmount), Matrix.CreateRotationZ(angle));
+                Vector2 trayOffset = Global.RotateVector(new Vector2(0, -40 * openAmount), Vector2.Zero, angle);
                 spriteBatch.Draw(blank, center + trayOffset, null, new Color(120, 90, 60) * Alpha, angle,
                     new Vector2(blank.Width, blank.Height) / 2,
                     new Vector2((Size.X - 12) / blank.Width, (Size.Y - 8) / blank.Height), SpriteEffects.None, 0);
