@@ -17,7 +17,9 @@ namespace MatchRemoveGame2NameSpace
         public LevelButton(Vector2 position, int levelNumber, int score, bool locked)
         {
             Position = position;
-            Size = new Vector2(88, 88);
+            // The tap area is the 56 pixel box it draws, inside its 61 pixel row, so no two
+            // buttons' areas overlap; the screen's later Size does not move it.
+            Size = new Vector2(56, 56);
             SetTapArea();
             this.levelNumber = levelNumber;
             this.score = score;

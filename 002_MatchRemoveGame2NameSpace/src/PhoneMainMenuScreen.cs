@@ -286,7 +286,7 @@ namespace MatchRemoveGame2NameSpace
         {
             if (!((MatchRemoveGame2)ScreenManager.Game).LaunchURL("market://details?id=com.renlevandesign.collapsticks"))
             {
-                ((MatchRemoveGame2)ScreenManager.Game).LaunchURL("http://play.google.com/store/apps/details/id=com.renlevandesign.collapsticks");
+                ((MatchRemoveGame2)ScreenManager.Game).LaunchURL("http://play.google.com/store/apps/details?id=com.renlevandesign.collapsticks");
             }
         }
 

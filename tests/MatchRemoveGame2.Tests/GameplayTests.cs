@@ -346,6 +346,22 @@ namespace MatchRemoveGame2.Tests
         }
 
         [Fact]
+        public void LevelWithMovingObjectsGoesOnToTheNextAndExitsToLevelSelection()
+        {
+            GameplayScreen s = Play(5, 2);
+            fixture.Manager.AddScreen(new LevelClearedScreen(s, 2, 5, 1, 0, 0), PlayerIndex.One);
+            fixture.Tap(Popup<LevelClearedScreen>(), 240, FirstButton);
+            fixture.Seconds(1.5);
+            s = fixture.Top<GameplayScreen>();
+            Assert.Equal(3, s?.levelNum);
+            fixture.Back(s);
+            fixture.Tap(Popup<PhonePauseScreen>(), 240, ThirdButton);
+            fixture.Seconds(1.5);
+            Assert.NotNull(fixture.Top<LevelSelectionScreen>());
+            fixture.Seconds(0.5);
+        }
+
+        [Fact]
         public void MatchTouchingSnailSlimeStopsFalling()
         {
             GameplayScreen s = Play(5, 3);

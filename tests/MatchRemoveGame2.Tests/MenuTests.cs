@@ -177,7 +177,7 @@ namespace MatchRemoveGame2.Tests
                     fixture.Tap(menu, x, 590);
             });
             Assert.Equal(new[] { "http://www.facebook.com/RenlevanDesign", "http://www.twitter.com/RenlevanDesign",
-                "http://www.weibo.com/renlevandesign", "http://play.google.com/store/apps/details/id=com.renlevandesign.collapsticks" },
+                "http://www.weibo.com/renlevandesign", "http://play.google.com/store/apps/details?id=com.renlevandesign.collapsticks" },
                 printed.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
         }
 
@@ -248,8 +248,10 @@ namespace MatchRemoveGame2.Tests
             levels.setScore(1, 1, 1);
             LevelSelectionScreen screen = Open(new LevelSelectionScreen(1));
             Assert.Equal(20, Buttons(screen).Count);
-            // Level 3 (left column, row 2), then level 2 (right column, row 1).
+            // Level 3 (left column, row 2) in its middle and on its top edge under open level 1,
+            // then level 2 (right column, row 1).
             fixture.Tap(screen, 30, 120 + 61 + 40);
+            fixture.Tap(screen, 30, 120 + 61 + 2);
             Assert.Same(screen, fixture.Top<LevelSelectionScreen>());
             fixture.Tap(screen, 260, 120 + 40);
             GameplayScreen game = Settle<GameplayScreen>();

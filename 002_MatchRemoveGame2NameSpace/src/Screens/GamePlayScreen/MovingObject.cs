@@ -50,6 +50,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 
         /// <summary>
         /// Takes the body and the slime out of the world; safe before initObject and when called twice.
+        /// The body is kept, as Match and Diamond keep theirs, so an Update or Draw after it still works.
         /// </summary>
         public void FreeObject()
         {
@@ -60,7 +61,6 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             {
                 world.RemoveBody(body);
                 world.ProcessChanges();
-                body = null;
             }
         }
 
@@ -136,8 +136,10 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             if (type != 1)
                 spriteBatch.Draw(GameplayScreen.movingObjectShadowTexture, position + new Vector2(-2, 3), null, Color.White,
                     body.Rotation, Global.GetTextureCentroid(GameplayScreen.movingObjectShadowTexture), 1f, SpriteEffects.None, 0.56f);
-            spriteBatch.Draw(texture, position, null, Color.White, body.Rotation, Global.GetTextureCentroid(texture),
-                1f, SpriteEffects.None, 0.55f);
+            // A next level's GameplayScreen renews the texture arrays while this one still draws.
+            if (texture != null)
+                spriteBatch.Draw(texture, position, null, Color.White, body.Rotation, Global.GetTextureCentroid(texture),
+                    1f, SpriteEffects.None, 0.55f);
         }
     }
 }
