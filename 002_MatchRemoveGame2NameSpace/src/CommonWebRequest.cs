@@ -40,12 +40,15 @@ namespace MatchRemoveGame2NameSpace
                 request.ContentLength = postData.Length;
                 request.Headers["X-ZUMO-APPLICATION"] = "YOUR_APPLICATION_KEY";
                 request.Accept = "application/json";
-                // Errors thrown before this call are swallowed without raising RequestFailed, so
-                // the caller hears nothing.
+                // Errors thrown before this call raise RequestFailed here.
                 request.BeginGetRequestStream((ar) => GetRequestStreamCallback(ar, postData), request);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                if (RequestFailed != null)
+                {
+                    RequestFailed(this, new WebEventArgs(e.Message, e));
+                }
             }
         }
 

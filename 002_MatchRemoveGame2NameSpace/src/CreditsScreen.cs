@@ -554,9 +554,11 @@ namespace MatchRemoveGame2NameSpace
             }
             creditsObjectList.Clear();
 
-            // Assumes the AddBottom event has run; it fires at time 0, so the floor exists once
-            // any update has passed time 0.
-            bottom.Remove();
+            // The floor exists only once an update has run the AddBottom event at time 0.
+            if (bottom != null)
+            {
+                bottom.Remove();
+            }
             // The gameplay screen is told before this screen is removed so it can resume.
             gameScreen.creditExit();
             ScreenManager.RemoveScreen(this);

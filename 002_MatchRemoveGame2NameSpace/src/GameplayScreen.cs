@@ -400,6 +400,7 @@ namespace MatchRemoveGame2NameSpace
             arrowAnim = 66;
             slowMotion = 1;
             elapsedMilliSeconds = 0;
+            elapsedSpecialMillis = 0;
             uu_foreground = 0.0f;
             counterPosition = -500;
 
@@ -451,7 +452,7 @@ namespace MatchRemoveGame2NameSpace
                     if (packNum == 3 || packNum == 5)
                         level.objects[i].rotation = random.Next(0, 314) / 100f;
                 if (level.objects[i].type == 10)
-                    objectTexture[10] = diceTexture[random.Next(0, 5)];
+                    objectTexture[10] = diceTexture[random.Next(0, 6)];
                 level.objects[i].initObject(world, objectTexture, objectShadowTexture, content);
 
             }
@@ -1291,7 +1292,7 @@ namespace MatchRemoveGame2NameSpace
                 counterPosition += 25;
 
             int bounceStep = 0;
-            if ((matchesToDrop % 9 == 9) && scorechanged > 0)
+            if ((matchesToDrop % 10 == 9) && scorechanged > 0)
                 bounceStep = 1;
             // The counter image is a vertical digit strip with 30 px between digits, read upward
             // from y = 302. scorechanged adds the roll offset while a new value animates in.

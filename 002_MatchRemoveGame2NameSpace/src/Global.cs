@@ -135,7 +135,7 @@ namespace MatchRemoveGame2NameSpace
         /// </summary>
         public static Vector2 RotateVector(Vector2 vector, Vector2 origin, float angle)
         {
-            return Vector2.Transform(vector, Matrix.CreateRotationZ(angle));
+            return Vector2.Transform(vector - origin, Matrix.CreateRotationZ(angle)) + origin;
         }
         /// <summary>
         /// rotate Vector

@@ -182,9 +182,10 @@ namespace MatchRemoveGame2NameSpace
 		    }
             else
             {
-                // Jumping without animation does not refresh the draw offset, which Update only
-                // changes during a transition.
+                // Jumping without animation sets the draw offset too, which Update only changes
+                // during a transition.
                 transitionPosition = 0.0f;
+                boxOpenOffset.Y = 0.0f;
             }
 	    } 
 	    public void CloseBox(bool transition)
@@ -196,6 +197,7 @@ namespace MatchRemoveGame2NameSpace
             else
             {
                 transitionPosition = 1.0f;
+                boxOpenOffset.Y = 40.0f;
             }
 	    }
 	    public void AddMatch(Random random)
@@ -235,7 +237,7 @@ namespace MatchRemoveGame2NameSpace
 	    {	
 		    // Animate the matchbox opening/closing
 
-            float transitionMul = (float)gameTime.ElapsedGameTime.Milliseconds / (float)transitionDuration;
+            float transitionMul = (float)gameTime.ElapsedGameTime.TotalMilliseconds / (float)transitionDuration;
 
 		    switch (ongoingTransition)
 		    {
@@ -292,9 +294,9 @@ namespace MatchRemoveGame2NameSpace
                     1.0f, SpriteEffects.None, 0.37f);
 
             shadowRectangle = matchBoxInsideShadowSmallTexture.Bounds;
-            // Shortens as the tray closes: 37 pixels when fully open and down to -3 when fully
-            // closed.
-            shadowRectangle.Height = 37 - (int)boxOpenOffset.Y;
+            // Shortens as the tray closes: 37 pixels when fully open and none once it is 37 or
+            // more pixels closed.
+            shadowRectangle.Height = Math.Max(0, 37 - (int)boxOpenOffset.Y);
 
             spriteBatch.Draw(matchBoxInsideShadowSmallTexture, insideBoxPosition, shadowRectangle,
                     Color.White, areaBody.Rotation,

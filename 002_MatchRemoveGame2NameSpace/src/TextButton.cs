@@ -30,9 +30,8 @@ namespace MatchRemoveGame2NameSpace
             Rectangle area = new Rectangle((int)Position.X, (int)Position.Y,
                 (int)Size.X, (int)Size.Y);
 
-            // The fill ignores verticalOffset while the borders and text use it, so a nonzero
-            // offset shifts them away from the fill.
-            spriteBatch.Draw(blank, area, FillColor * Alpha);
+            // The fill, borders and text all move by verticalOffset.
+            spriteBatch.Draw(blank, new Rectangle(area.Left, area.Top + verticalOffset, area.Width, area.Height), FillColor * Alpha);
 
             //sides
             spriteBatch.Draw(blank,
@@ -48,15 +47,14 @@ namespace MatchRemoveGame2NameSpace
                 new Rectangle(area.Left, area.Bottom - BorderThickness + verticalOffset, area.Width, BorderThickness),
                 BorderColor * Alpha);
 
-            Vector2 textSize = font.MeasureString(Text);
+            Vector2 textSize = font.MeasureString(Text.ToUpper());
             Vector2 position = new Vector2(area.Center.X, area.Center.Y) - textSize / 2;
 
             // Rounds the text to whole pixels so glyphs are not blurred by sub-pixel positions.
             position.X = (int)position.X;
             position.Y = (int)position.Y + verticalOffset;
 
-            // The text is measured in its given case but drawn upper-case, so centring can be off
-            // for lower-case labels.
+            // The text is measured and drawn upper-case.
             spriteBatch.DrawString(font, Text.ToUpper(), position, TextColor * Alpha);
         }
     }

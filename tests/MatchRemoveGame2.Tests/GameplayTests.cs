@@ -329,6 +329,12 @@ namespace MatchRemoveGame2.Tests
             Assert.Equal(1, Scores.matchesBurned);
             Assert.Equal(1, Get(s, "burnedMatches"));
             Assert.Equal(0, Scores.matchesDropped);
+
+            // Put back after burning, it leaves no body of its own behind.
+            ICollection bodies = (ICollection)Get(GameplayScreen.world, "Bodies");
+            int count = bodies.Count;
+            match.Reset(pile.x, pile.y - 85, MathHelper.Pi);
+            Assert.Equal(count, bodies.Count);
         }
 
         [Fact]

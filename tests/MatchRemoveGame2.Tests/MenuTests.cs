@@ -256,6 +256,13 @@ namespace MatchRemoveGame2.Tests
             fixture.Tap(screen, 260, 120 + 40);
             GameplayScreen game = Settle<GameplayScreen>();
             Assert.Equal(new[] { 1, 2 }, new[] { game.packNum, game.levelNum });
+
+            // A kept list that ends at the last level played still opens the level after it.
+            levels.setScore(1, 2, 1);
+            levels.getScoreList().scores.RemoveAll(s => s.pack == 1 && s.level > 2);
+            screen = Open(new LevelSelectionScreen(1));
+            fixture.Tap(screen, 30, 120 + 61 + 40);
+            Assert.Equal(3, Settle<GameplayScreen>().levelNum);
         }
 
         [Theory]
@@ -361,6 +368,13 @@ namespace MatchRemoveGame2.Tests
             List<float> later = Heights(credits);
             Assert.Contains(Enumerable.Range(0, start.Count), i => later[i] > start[i] + 0.1f);
 
+            fixture.Back(credits);
+            fixture.Frames(2);
+            Assert.IsType<LevelClearedScreen>(fixture.Top<GameScreen>());
+
+            // Left before the first update has laid the floor.
+            credits = new CreditsScreen(fixture.Game, game);
+            fixture.Manager.AddScreen(credits, PlayerIndex.One);
             fixture.Back(credits);
             fixture.Frames(2);
             Assert.IsType<LevelClearedScreen>(fixture.Top<GameScreen>());

@@ -73,6 +73,7 @@ namespace MatchRemoveGame2_Android
         {
             base.OnDestroy();
             game.OnDestroy();
+            AndroidEnvironment.UnhandledExceptionRaiser -= AndroidEnvironment_UnhandledExceptionRaiser;
         }
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {

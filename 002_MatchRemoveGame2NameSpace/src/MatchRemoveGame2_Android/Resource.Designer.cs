@@ -54,10 +54,10 @@ namespace MatchRemoveGame2_Android
 		{
 			
 			// aapt resource value: 0x7f050001
-			public const int ad = 2131099649;
+			public const int ad = 2131034113;
 			
 			// aapt resource value: 0x7f050000
-			public const int mainLayout = 2131099648;
+			public const int mainLayout = 2131034112;
 			
 			static Id()
 			{
@@ -89,10 +89,10 @@ namespace MatchRemoveGame2_Android
 		{
 			
 			// aapt resource value: 0x7f060000
-			public const int library_name = 2130968576;
+			public const int library_name = 2131099648;
 			
 			// aapt resource value: 0x7f060001
-			public const int app_name = 2130968577;
+			public const int app_name = 2131099649;
 			
 			static String()
 			{
@@ -108,7 +108,7 @@ namespace MatchRemoveGame2_Android
 		{
 			
 			// aapt resource value: 0x7f040000
-			public const int Theme_Splash = 2131034112;
+			public const int Theme_Splash = 2130968576;
 			
 			static Style()
 			{

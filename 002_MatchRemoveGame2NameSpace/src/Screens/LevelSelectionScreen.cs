@@ -129,7 +129,7 @@ namespace MatchRemoveGame2NameSpace.Screens
                 if (i == 0) locked = false;
                 // A level unlocks once the one before it has a score above 0; level 1 is always
                 // open.
-                if (i > 0 && i < score.Count && score[i - 1] > 0) { locked = false; }
+                if (i > 0 && i - 1 < score.Count && score[i - 1] > 0) { locked = false; }
 
                 // The "unlockedlevels" purchase opens every level in the pack, whatever the scores
                 // are.

@@ -135,7 +135,7 @@ namespace MatchRemoveGame2NameSpace.Screens
                         float titleScaleX1 = (float)Math.Min(titleMax.X / titleSize.X, 1);
                         float titleScaleY = (float)Math.Min(titleMax.Y / titleSize.Y, 1);
                         titleScale = new Vector2(Math.Min(titleScaleX1, titleScaleY), titleScaleY);
-                        titleCentroid = titleFont.MeasureString(title) / 2f * titleScale;
+                        titleCentroid = titleFont.MeasureString(title) / 2f;
                     }
                     break;
                 case Type.TitleDescriptionPriceBoxes:
@@ -166,9 +166,7 @@ namespace MatchRemoveGame2NameSpace.Screens
                 case Type.TitleDescriptionPrice:
                     {
                         Vector2 descriptionMax = new Vector2(width * 0.8f, height * 0.2f);
-                        // Text is measured with titleFont, so SetTitle must run first or this
-                        // throws on a null font.
-                        descriptionSize = titleFont.MeasureString(description);
+                        descriptionSize = descriptionFont.MeasureString(description);
                         float descriptionScaleX1 = (float)Math.Min(descriptionMax.X / descriptionSize.X, 1);
                         float descriptionScaleY = (float)Math.Min(descriptionMax.Y / descriptionSize.Y, 1);
                         descriptionScale = new Vector2(Math.Min(descriptionScaleX1, descriptionScaleY), descriptionScaleY);
@@ -179,7 +177,7 @@ namespace MatchRemoveGame2NameSpace.Screens
                     break;
                 case Type.TitleDescriptionPriceBoxes:
                     Vector2 descriptionMax1 = new Vector2(width * 0.7f, height * 0.2f);
-                    descriptionSize = titleFont.MeasureString(description);
+                    descriptionSize = descriptionFont.MeasureString(description);
                     float descriptionScaleX = (float)Math.Min(descriptionMax1.X / descriptionSize.X, 1);
                     float descriptionScaleY1 = (float)Math.Min(descriptionMax1.Y / descriptionSize.Y, 1);
                     descriptionScale = new Vector2(Math.Min(descriptionScaleX, descriptionScaleY1), descriptionScaleY1);

@@ -228,6 +228,11 @@ namespace MatchRemoveGame2NameSpace.Screens
                 this.signTexture.Dispose();
                 this.signTexture = null;
             }
+            if (buttonBackground_NoBorder != null)
+            {
+                this.buttonBackground_NoBorder.Dispose();
+                this.buttonBackground_NoBorder = null;
+            }
 
             // Releases the price font and the store box textures, which came from content rather
             // than from Global.LoadTextureStream.

@@ -157,8 +157,9 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
         /// </summary>
         public void Reset(float x, float y, float rotation)
         {
-            // Remove the old body if removing body
-            if (!IsRemoved())
+            // Remove the old body if removing body. Burned counts as removed but still owns a
+            // live body.
+            if (!IsRemoved() || IsBurned())
             {
                 world.RemoveBody(matchBody);
                 // Apply the removal now so the old body is gone before the new one is created in
@@ -794,9 +795,8 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 Vector2 shadowOffset = new Vector2(-5, 8);
                 Texture2D texture = normalTexture;
 
-                // Integer division: true when elapsed is 0 or more, and also during the delay
-                // while elapsed is still above -duration.
-                if ((anim_elapsed / anim_duration) >= 0)
+                // Animation frames start once the initial delay has passed.
+                if (anim_elapsed >= 0)
                 {
                     if (anim_texture != null)
                     {

@@ -141,9 +141,9 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 tipFixture.Friction = 0.3f;   
                 //填充
                 PolygonShape middleshape = new PolygonShape(PolygonTools.CreateRectangle((Global.ToMeter(250) / 2), (Global.ToMeter(20) / 2), Global.ToMeter(new Vector2(0, 0)), 0f), 0f);
-                body.CreateFixture(middleshape);
-                tipFixture.Restitution = 0.2f;
-                tipFixture.Friction = 0.3f;
+                Fixture middleFixture = body.CreateFixture(middleshape);
+                middleFixture.Restitution = 0.2f;
+                middleFixture.Friction = 0.3f;
                 //去尾
                 PolygonShape backshape = new PolygonShape(PolygonTools.CreateRectangle((Global.ToMeter(40) / 2), (Global.ToMeter(20) / 2), Global.ToMeter(new Vector2(145, 0)), 0f), 0f);
                 Fixture backFixture = body.CreateFixture(backshape);

@@ -36,9 +36,6 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
             // collision box rather than its own centre.
             imageCentroid = new Vector2(imageTexture.Width / 2, imageTexture.Height - 26);
             Reset(x, y, rotation);
-            // The draw position is computed once here. Since the body is static, later Reset calls
-            // do not move the image.
-            imagePosition = Global.GetBodyDrawPosition(body);
         }
 
         public void Reset(float x, float y, float rotation)
@@ -79,6 +76,8 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
             // immovable.
             body.BodyType = BodyType.Static;
             body.IsStatic = true;
+            // The body is static, so the draw position is computed once per Reset.
+            imagePosition = Global.GetBodyDrawPosition(body);
 
             world.ProcessChanges();
         }

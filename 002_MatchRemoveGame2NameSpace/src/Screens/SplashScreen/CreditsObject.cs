@@ -154,7 +154,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                     shadowTexture = new Texture2D[1];
                     // Each dice gets a random face texture at load time. The upper bound passed to
                     // Random.Next is exclusive.
-                    texture[0] = content.Load<Texture2D>("graphics/dice_"+ random.Next(1, 6));
+                    texture[0] = content.Load<Texture2D>("graphics/dice_"+ random.Next(1, 7));
                     shadowTexture[0] = content.Load<Texture2D>("graphics/dice_shadow");
                     width = texture[0].Width;
                     break;
@@ -462,8 +462,8 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
 
                     PolygonShape top = new PolygonShape(PolygonTools.CreateRectangle(Global.ToMeter(9) / 2, Global.ToMeter(48) / 2, Global.ToMeter(new Vector2(91, 0)), 0f), 0.7f);
                     Fixture topF = body.CreateFixture(top);
-                    tubeBody.Friction = 0.01f;
-                    tubeBody.Restitution = 0.5f;
+                    topF.Friction = 0.01f;
+                    topF.Restitution = 0.5f;
 
                     PolygonShape shine = new PolygonShape(new Vertices(
                         new Vector2[] { Global.ToMeter(new Vector2(77, -14)), Global.ToMeter(new Vector2(118, -16)), Global.ToMeter(new Vector2(118, 16)), Global.ToMeter(new Vector2(77, 14)) }), 0.05f);
@@ -488,8 +488,8 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
 
                     top = new PolygonShape(PolygonTools.CreateRectangle(Global.ToMeter(9) / 2, Global.ToMeter(48) / 2, Global.ToMeter(new Vector2(91, 0)), 0f), 0.7f);
                     topF = body.CreateFixture(top);
-                    tubeBody.Friction = 0.01f;
-                    tubeBody.Restitution = 0.5f;
+                    topF.Friction = 0.01f;
+                    topF.Restitution = 0.5f;
 
                     shine = new PolygonShape(new Vertices(
                         new Vector2[] { Global.ToMeter(new Vector2(77, -14)), Global.ToMeter(new Vector2(118, -16)), Global.ToMeter(new Vector2(118, 16)), Global.ToMeter(new Vector2(77, 14)) }), 0.05f);
@@ -516,7 +516,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                     break;
 
                 case Type.Bug:
-                    body = BodyFactory.CreateCircle(world, Global.ToMeter(width), 0.05f);
+                    body = BodyFactory.CreateCircle(world, Global.ToMeter(width / 2), 0.05f);
                     body.Restitution = 0.2f;
                     body.Friction = 0.5f;
 
@@ -574,11 +574,11 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                 case Type.Glyph:
                     body = BodyFactory.CreateBody(world);
 
-                    // The box grows by umlautHeight and its centre moves down by half of that. Its
+                    // The box grows by umlautHeight and its centre moves up by half of that. Its
                     // bottom edge stays put while the top grows to cover the accent. Draw shifts
                     // the texture origin by the same half, so the sprite and the box stay aligned.
                     PolygonShape glyph = new PolygonShape(PolygonTools.CreateRectangle(Global.ToMeter(width) / 2,
-                        Global.ToMeter(height + umlautHeight) / 2, Global.ToMeter(new Vector2(0, umlautHeight / 2)), 0f), 0.4f);
+                        Global.ToMeter(height + umlautHeight) / 2, Global.ToMeter(new Vector2(0, -umlautHeight / 2)), 0f), 0.4f);
                     Fixture glyphBodyFixture = body.CreateFixture(glyph);
                     glyphBodyFixture.Restitution = 0.5f;
                     glyphBodyFixture.Friction = 0.3f;
