@@ -47,7 +47,8 @@ namespace MatchRemoveGame2NameSpace
                 new Rectangle(area.Left, area.Bottom - BorderThickness + verticalOffset, area.Width, BorderThickness),
                 BorderColor * Alpha);
 
-            Vector2 textSize = font.MeasureString(Text.ToUpper());
+            string label = Text.ToUpper();
+            Vector2 textSize = font.MeasureString(label);
             Vector2 position = new Vector2(area.Center.X, area.Center.Y) - textSize / 2;
 
             // Rounds the text to whole pixels so glyphs are not blurred by sub-pixel positions.
@@ -55,7 +56,7 @@ namespace MatchRemoveGame2NameSpace
             position.Y = (int)position.Y + verticalOffset;
 
             // The text is measured and drawn upper-case.
-            spriteBatch.DrawString(font, Text.ToUpper(), position, TextColor * Alpha);
+            spriteBatch.DrawString(font, label, position, TextColor * Alpha);
         }
     }
 }
