@@ -397,10 +397,10 @@ namespace MatchRemoveGame2NameSpace
                 if (type > 0)
                 {
                     playSound = true;
-                    ILevelHandler plh = ScreenManager.Game.Services.GetService(typeof(ILevelHandler)) as ILevelHandler;
+                    ILevelHandler scoreHandler = ScreenManager.Game.Services.GetService(typeof(ILevelHandler)) as ILevelHandler;
                     // Called with zeros after an award, presumably to make the level handler store
                     // its current scores.
-                    plh.updateHighscores(0, 0, 0);
+                    scoreHandler.updateHighscores(0, 0, 0);
                 }
             }
         }
@@ -486,11 +486,11 @@ namespace MatchRemoveGame2NameSpace
 
             // Slide offset from the transition: position 0 gives 0, position 1 gives −200, moving
             // the certificate 200 units up while hidden.
-            float hvc = (float)Math.Pow((double)this.TransitionPosition, 2);
-            hvc *= -200.0f;
+            float slideOffsetY = (float)Math.Pow(this.TransitionPosition, 2);
+            slideOffsetY *= -200.0f;
             // Visible only when the offset is within 0.1 of rest, i.e. the transition is
             // essentially complete.
-            if (hvc > -0.1)
+            if (slideOffsetY > -0.1)
             {
                 this.visible = true;
             }
@@ -500,7 +500,7 @@ namespace MatchRemoveGame2NameSpace
             // height for this full-screen, unscaled batch.
             this.ScreenManager.SpriteBatch_back.Draw(
                 this.backgroundTexture,
-                new Rectangle(0, (int)(hvc / 800f * ScreenManager.GraphicsDevice.Viewport.Height), ScreenManager.GraphicsDevice.Viewport.Width, ScreenManager.GraphicsDevice.Viewport.Height),
+                new Rectangle(0, (int)(slideOffsetY / 800f * ScreenManager.GraphicsDevice.Viewport.Height), ScreenManager.GraphicsDevice.Viewport.Width, ScreenManager.GraphicsDevice.Viewport.Height),
                 new Rectangle(0, 0, this.backgroundTexture.Bounds.Width, this.backgroundTexture.Bounds.Height),
                 Color.White * this.TransitionAlpha,
                 0.0f,
@@ -518,7 +518,7 @@ namespace MatchRemoveGame2NameSpace
             spriteBatch.Draw(
                 this.signaturesTexture,
                     new Vector2((240 - this.signaturesTexture.Width / 2.56f),
-                    650 + hvc),
+                    650 + slideOffsetY),
                     new Rectangle(0, 0, this.signaturesTexture.Bounds.Width, this.signaturesTexture.Bounds.Height),
                     Color.White * this.TransitionAlpha,
                     0.0f,
@@ -529,21 +529,21 @@ namespace MatchRemoveGame2NameSpace
                     );
 
             // The title is drawn at full size, unlike the other titleFont lines at titleScale.
-            spriteBatch.DrawString(this.titleFont, titleString, new Vector2(240, this.titlePositionY + hvc),
+            spriteBatch.DrawString(this.titleFont, titleString, new Vector2(240, this.titlePositionY + slideOffsetY),
                                 new Color(214, 133, 85) * TransitionAlpha, 0, titleStringCentroid, 1.0f, SpriteEffects.None, 0);
-            spriteBatch.DrawString(this.titleFont, initialString1,    new Vector2(240, this.initialPosition1Y + hvc),
+            spriteBatch.DrawString(this.titleFont, initialString1,    new Vector2(240, this.initialPosition1Y + slideOffsetY),
                                    new Color(214, 133, 85) * TransitionAlpha, 0, initialString1Centroid,    this.titleScale, SpriteEffects.None, 0);
-            spriteBatch.DrawString(this.titleFont, initialString2,    new Vector2(240, this.initialPosition2Y + hvc),
+            spriteBatch.DrawString(this.titleFont, initialString2,    new Vector2(240, this.initialPosition2Y + slideOffsetY),
                                    new Color(214, 133, 85) * TransitionAlpha, 0, initialString2Centroid,    this.titleScale, SpriteEffects.None, 0);
-            spriteBatch.DrawString(textFont, awardString,             new Vector2(240, this.awardPositionY + hvc),
+            spriteBatch.DrawString(textFont, awardString,             new Vector2(240, this.awardPositionY + slideOffsetY),
                                    new Color(106, 85, 35) * TransitionAlpha, 0, awardStringCentroid,             this.textScale, SpriteEffects.None, 0);
-            spriteBatch.DrawString(this.titleFont, achievementString1,new Vector2(240, this.achievementPosition1Y + hvc),
+            spriteBatch.DrawString(this.titleFont, achievementString1,new Vector2(240, this.achievementPosition1Y + slideOffsetY),
                                    new Color(214, 133, 85) * TransitionAlpha, 0, achievementString1Centroid,this.titleScale, SpriteEffects.None, 0);
-            spriteBatch.DrawString(this.titleFont, achievementString2,new Vector2(240, this.achievementPosition2Y + hvc),
+            spriteBatch.DrawString(this.titleFont, achievementString2,new Vector2(240, this.achievementPosition2Y + slideOffsetY),
                                    new Color(214, 133, 85) * TransitionAlpha, 0, achievementString2Centroid,this.titleScale, SpriteEffects.None, 0);
-            spriteBatch.DrawString(this.titleFont, achievementString3,new Vector2(240, this.achievementPosition3Y + hvc),
+            spriteBatch.DrawString(this.titleFont, achievementString3,new Vector2(240, this.achievementPosition3Y + slideOffsetY),
 								   new Color(214, 133, 85) * TransitionAlpha, 0, achievementString3Centroid,this.titleScale, SpriteEffects.None, 0);
-            spriteBatch.Draw(this.medalTexture, new Vector2(240 - this.medalTexture.Width / 2, this.medalPositionY + hvc),
+            spriteBatch.Draw(this.medalTexture, new Vector2(240 - this.medalTexture.Width / 2, this.medalPositionY + slideOffsetY),
                              Color.White * this.TransitionAlpha);
             spriteBatch.End();
 

@@ -187,7 +187,7 @@ namespace MatchRemoveGame2NameSpace
         /// </summary>
         public void purchaseExit(object sender, Screens.PurchaseEventArgs e)
         {
-            LoadingScreen.Load(ScreenManager, false, null, ((0)), 0, new Screens.LevelPackSelectionScreen());
+            LoadingScreen.Load(ScreenManager, false, null, 0, 0, new Screens.LevelPackSelectionScreen());
         }
 
         /// <summary>
@@ -221,24 +221,24 @@ namespace MatchRemoveGame2NameSpace
                 show_purchase_screen = true;
 
             if (show_purchase_screen)
-                LoadingScreen.Load(ScreenManager, false, null, ((0)), 0, new Screens.PurchaseScreen(this.purchaseExit, false, Screens.PurchaseScreen.PurchaseType.FullGame | 
+                LoadingScreen.Load(ScreenManager, false, null, 0, 0, new Screens.PurchaseScreen(this.purchaseExit, false, Screens.PurchaseScreen.PurchaseType.FullGame | 
                                                                                                                         Screens.PurchaseScreen.PurchaseType.UnlimitedHints | 
                                                                                                                         Screens.PurchaseScreen.PurchaseType.UnlockedLevels |
                                                                                                                         Screens.PurchaseScreen.PurchaseType.Facebook));
             else                        
-                LoadingScreen.Load(ScreenManager, false, null, ((0)), 0, new Screens.LevelPackSelectionScreen());
+                LoadingScreen.Load(ScreenManager, false, null, 0, 0, new Screens.LevelPackSelectionScreen());
         }
 
         void awardsButton_Tapped(object sender, EventArgs e)
         {
-            LoadingScreen.Load(ScreenManager, false, null, ((0)), 0, new Screens.AwardScreen());
+            LoadingScreen.Load(ScreenManager, false, null, 0, 0, new Screens.AwardScreen());
         }
 
         void storeButton_Tapped(object sender, EventArgs e)
         {
             // The locked button still receives taps, so the lock is enforced here.
             if (!storeButton.Locked)
-                LoadingScreen.Load(ScreenManager, false, null, ((0)), 0, new Screens.StoreScreen());
+                LoadingScreen.Load(ScreenManager, false, null, 0, 0, new Screens.StoreScreen());
         }
 
         void sfxButton_Tapped(object sender, EventArgs e)
@@ -325,8 +325,8 @@ namespace MatchRemoveGame2NameSpace
                 {
                     Point point;
 
-                    point.X = (int)((gesturesSample.Position.X - ((ScreenManager)ScreenManager).InputTranslate.X) * ((ScreenManager)ScreenManager).SimpleInputScaleX());
-                    point.Y = (int)((gesturesSample.Position.Y - ((ScreenManager)ScreenManager).InputTranslate.Y) * ((ScreenManager)ScreenManager).SimpleInputScaleY());
+                    point.X = (int)((gesturesSample.Position.X - ScreenManager.InputTranslate.X) * ScreenManager.SimpleInputScaleX());
+                    point.Y = (int)((gesturesSample.Position.Y - ScreenManager.InputTranslate.Y) * ScreenManager.SimpleInputScaleY());
 
                     if (facebookButton.HandleTap(point))
                     {
@@ -363,9 +363,9 @@ namespace MatchRemoveGame2NameSpace
             Viewport viewport = this.ScreenManager.GraphicsDevice.Viewport;
             Rectangle fullscreen = new Rectangle(0, 0, viewport.Width, viewport.Height);
 
-            SpriteBatch spriteBatch = ((ScreenManager)ScreenManager).SpriteBatch;
+            SpriteBatch spriteBatch = ScreenManager.SpriteBatch;
 
-            SpriteBatch spriteBatch_back = ((ScreenManager)ScreenManager).SpriteBatch_back;
+            SpriteBatch spriteBatch_back = ScreenManager.SpriteBatch_back;
             // The background goes in a separate batch without the layout scale so it stretches to
             // the full viewport; everything after uses the scaled batch.
             spriteBatch_back.Begin();
@@ -373,7 +373,7 @@ namespace MatchRemoveGame2NameSpace
             
             spriteBatch_back.End();
 
-            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend, null, null, null, null, ((ScreenManager)ScreenManager).Scale);            
+            spriteBatch.Begin(SpriteSortMode.BackToFront, BlendState.AlphaBlend, null, null, null, null, ScreenManager.Scale);            
             spriteBatch.Draw(backgroundTexture2, new Vector2(65, 160 - storeButtonOffset), backgroundTexture2.Bounds, new Color(TransitionAlpha, TransitionAlpha, TransitionAlpha), 0.0f, Vector2.Zero, 1.0f, SpriteEffects.None, 0.0f);
 
             string titleString = Localization.String_GameName.ToUpper();

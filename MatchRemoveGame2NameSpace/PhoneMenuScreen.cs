@@ -103,8 +103,8 @@ namespace MatchRemoveGame2NameSpace
 
                     // Gesture positions are in device pixels; subtracting the translation and
                     // scaling maps them into the virtual layout that button positions use.
-                    point.X = (int)((gesturesSample.Position.X - ((ScreenManager)ScreenManager).InputTranslate.X) * ((ScreenManager)ScreenManager).SimpleInputScaleX());
-                    point.Y = (int)((gesturesSample.Position.Y - ((ScreenManager)ScreenManager).InputTranslate.Y) * ((ScreenManager)ScreenManager).SimpleInputScaleY());
+                    point.X = (int)((gesturesSample.Position.X - ScreenManager.InputTranslate.X) * ScreenManager.SimpleInputScaleX());
+                    point.Y = (int)((gesturesSample.Position.Y - ScreenManager.InputTranslate.Y) * ScreenManager.SimpleInputScaleY());
 
                     foreach (Button menuButton in this.MenuButtons)
                     {

@@ -53,7 +53,7 @@ namespace MatchRemoveGame2NameSpace
             audioPolicy.SetSongVolume(1.0f, 0.05f);        
             screenParent.setHint(0);
 
-            LoadingScreen.Load(ScreenManager, false, null, ((screenParent.packNum)), 0, new Screens.LevelSelectionScreen(screenParent.packNum));
+            LoadingScreen.Load(ScreenManager, false, null, screenParent.packNum, 0, new Screens.LevelSelectionScreen(screenParent.packNum));
         }
     }
 }

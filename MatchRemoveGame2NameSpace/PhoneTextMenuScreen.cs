@@ -26,7 +26,7 @@ namespace MatchRemoveGame2NameSpace
         {
             if (!instancePreserved)
             {
-                Button tmp;
+                Button button;
             
 				float offsetY;
 				
@@ -45,10 +45,10 @@ namespace MatchRemoveGame2NameSpace
 	
                 for (int i = 0; i < MenuButtons.Count; i++)
                 {
-                    tmp = MenuButtons[i];
+                    button = MenuButtons[i];
 					// Each button is centred on x and placed right below the one before it.
-					tmp.Position = new Vector2(offsetX - tmp.Size.X / 2, offsetY);
-					offsetY += tmp.Size.Y * 1.0f;
+					button.Position = new Vector2(offsetX - button.Size.X / 2, offsetY);
+					offsetY += button.Size.Y;
                 }
             }
 

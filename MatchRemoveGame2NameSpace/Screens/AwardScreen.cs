@@ -188,17 +188,16 @@ namespace MatchRemoveGame2NameSpace.Screens
                     // Converts the raw touch position into the virtual coordinate space by
                     // removing the letterbox offset and applying the input scale, so it can be
                     // compared against medalPosition.
-                    tappedPoint.X = (int)((gesture.Position.X - (float)ScreenManager.InputTranslate.X) * ScreenManager.SimpleInputScaleX());
-                    tappedPoint.Y = (int)((gesture.Position.Y - (float)ScreenManager.InputTranslate.Y) * ScreenManager.SimpleInputScaleY());
+                    tappedPoint.X = (int)((gesture.Position.X - ScreenManager.InputTranslate.X) * ScreenManager.SimpleInputScaleX());
+                    tappedPoint.Y = (int)((gesture.Position.Y - ScreenManager.InputTranslate.Y) * ScreenManager.SimpleInputScaleY());
                     for (int i = 0; i < 9; i++)
                     {
                         // Hit area extends 15 pixels past the badge texture to the right and
                         // downward, making small badges easier to tap.
                         Rectangle medalRect = new Rectangle((int)medalPosition[i].X, (int)medalPosition[i].Y, medalTexture[i].Width + 15, medalTexture[i].Height + 15);
-                        bool awarded = medalAwarded[i];
                         if (medalRect.Contains(tappedPoint))
                         {
-                            if (awarded)
+                            if (medalAwarded[i])
                             {
                                 // Popup ids are 1-based (badge index plus one); unearned badges
                                 // ignore taps.

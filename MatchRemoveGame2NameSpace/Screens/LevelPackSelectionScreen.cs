@@ -103,8 +103,8 @@ namespace MatchRemoveGame2NameSpace.Screens
 
             // Runs on every activation, including a preserved instance, so the menu song restarts
             // after returning from another screen.
-            int key = audioPolicy.LoadSong("Matches_menu");
-            audioPolicy.PlaySong(key, true, false);
+            int songID = audioPolicy.LoadSong("Matches_menu");
+            audioPolicy.PlaySong(songID, true, false);
 
             // Pairs with the resets in OnCancel, Deactivate and the tap handlers; one of them must
             // run before this screen leaves.
@@ -260,8 +260,8 @@ namespace MatchRemoveGame2NameSpace.Screens
 
             levelHandler.setFBstatus(1);
 
-            MatchRemoveGame2 back = (ScreenManager.Game as MatchRemoveGame2);
-            back.LaunchURL(link);
+            MatchRemoveGame2 game = (ScreenManager.Game as MatchRemoveGame2);
+            game.LaunchURL(link);
         }
 
 

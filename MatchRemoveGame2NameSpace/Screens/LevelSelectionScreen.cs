@@ -144,8 +144,8 @@ namespace MatchRemoveGame2NameSpace.Screens
             }
 
 
-            int key = audioPolicy.LoadSong("Matches_menu");
-            audioPolicy.PlaySong(key, true, false);
+            int songID = audioPolicy.LoadSong("Matches_menu");
+            audioPolicy.PlaySong(songID, true, false);
 
         }
 
@@ -176,7 +176,7 @@ namespace MatchRemoveGame2NameSpace.Screens
             int level = selectedLevelIndex + 1;
 
             // play the GamePlayScreen with the selected pack/level
-            LoadingScreen.Load(ScreenManager, true, PlayerIndex.One, levelPack, level, new GameplayScreen(levelPack, level)); ;
+            LoadingScreen.Load(ScreenManager, true, PlayerIndex.One, levelPack, level, new GameplayScreen(levelPack, level));
         }
 
         protected override void OnCancel()
