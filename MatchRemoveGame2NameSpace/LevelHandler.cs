@@ -72,10 +72,9 @@ namespace MatchRemoveGame2NameSpace
 										}
 								}
 
-								XmlSerializer serializer = new XmlSerializer (typeof(LevelScoreList));
 								using (TextWriter writer = new StreamWriter (new IsolatedStorageFileStream (filename, FileMode.Create, storage))) {
-										var serializer2 = new XmlSerializer (typeof(LevelScoreList));
-										serializer2.Serialize (writer, scorelist);
+										var serializer = new XmlSerializer (typeof(LevelScoreList));
+										serializer.Serialize (writer, scorelist);
 										writer.Close ();
 								}
 								return;
@@ -301,10 +300,9 @@ namespace MatchRemoveGame2NameSpace
 			string filename = "highscores.xml";
 			IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication();				
 	
-			XmlSerializer serializer = new XmlSerializer (typeof(LevelScoreList));
 			using (TextWriter writer = new StreamWriter (new IsolatedStorageFileStream (filename, FileMode.Create, storage))) {
-				var serializer2 = new XmlSerializer (typeof(LevelScoreList));
-				serializer2.Serialize (writer, scorelist);
+				var serializer = new XmlSerializer (typeof(LevelScoreList));
+				serializer.Serialize (writer, scorelist);
 				writer.Close ();
 			}
 		}
@@ -329,10 +327,9 @@ namespace MatchRemoveGame2NameSpace
 						string filename = "highscores.xml";
 						IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication ();				
 			
-						XmlSerializer serializer = new XmlSerializer (typeof(LevelScoreList));
 						using (TextWriter writer = new StreamWriter (new IsolatedStorageFileStream (filename, FileMode.Create, storage))) {
-								var serializer2 = new XmlSerializer (typeof(LevelScoreList));
-								serializer2.Serialize (writer, scorelist);
+								var serializer = new XmlSerializer (typeof(LevelScoreList));
+								serializer.Serialize (writer, scorelist);
 								writer.Close ();
 						}
 				}
@@ -344,10 +341,9 @@ namespace MatchRemoveGame2NameSpace
 						string filename = "highscores.xml";
 						IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication ();				
 			
-						XmlSerializer serializer = new XmlSerializer (typeof(LevelScoreList));
 						using (TextWriter writer = new StreamWriter (new IsolatedStorageFileStream (filename, FileMode.Create, storage))) {
-								var serializer2 = new XmlSerializer (typeof(LevelScoreList));
-								serializer2.Serialize (writer, scorelist);
+								var serializer = new XmlSerializer (typeof(LevelScoreList));
+								serializer.Serialize (writer, scorelist);
 								writer.Close ();
 						}
 				}
