@@ -140,13 +140,13 @@ namespace MatchRemoveGame2NameSpace
 
                 for (int i = 1; i <= 36; i++)
                 {
-                    string path = i.ToString().PadLeft(2, '0');
-                    burnTexture[i-1] = content.Load<Texture2D>("graphics/burning/burn_00" + path);
+                    string frameNumber = i.ToString().PadLeft(2, '0');
+                    burnTexture[i-1] = content.Load<Texture2D>("graphics/burning/burn_00" + frameNumber);
                 }
                 for (int i = 1; i <= 10; i++)
                 {
-                    string path = i.ToString().PadLeft(2, '0');
-                    awardTexture[i-1] = content.Load<Texture2D>("graphics/award/points_frame_0" + path);
+                    string frameNumber = i.ToString().PadLeft(2, '0');
+                    awardTexture[i-1] = content.Load<Texture2D>("graphics/award/points_frame_0" + frameNumber);
                 }
 
                 // Full-screen art is decoded at a size scaled to the device height relative to
@@ -507,8 +507,8 @@ namespace MatchRemoveGame2NameSpace
 
             // Play time is counted on every init, including retries. The 100th play of one level
             // gives award 9, once.
-            int num = levelHandler.addPlayTime(packNum, levelNum);
-            if (num == 100 && !scoreList.persistencyAward)
+            int timesPlayed = levelHandler.addPlayTime(packNum, levelNum);
+            if (timesPlayed == 100 && !scoreList.persistencyAward)
             {
                 scoreList.persistencyAward = true;
                 showAward = 9;
@@ -658,12 +658,12 @@ namespace MatchRemoveGame2NameSpace
                             // The arc midpoint is placed 100 to 199 px above the match, so
                             // simultaneous flights do not all trace the same path.
                             Vector2 mid = match.GetPosition() + new Vector2(0f, -(100 + random.Next(0, 100)));
-                            Vector2 end = matchBoxPosition + Global.RotateVector(new Vector2(0, 130), Vector2.Zero, matchBoxRotation);
-                            Vector2 endPositionToSleeping = matchBoxPosition + Global.RotateVector(new Vector2(0, 100), Vector2.Zero, matchBoxRotation);
+                            Vector2 endPositionToSleeping = matchBoxPosition + Global.RotateVector(new Vector2(0, 130), Vector2.Zero, matchBoxRotation);
+                            Vector2 endPositionToBox = matchBoxPosition + Global.RotateVector(new Vector2(0, 100), Vector2.Zero, matchBoxRotation);
                             float endRotation = matchBoxRotation - MathHelper.Pi;
                             // The flight time is twice the straight-line distance in milliseconds.
                             // A match 300 px from the box mouth takes 600 ms.
-                            int duration = (int)(from - endPositionToSleeping).Length() * 2;
+                            int duration = (int)(from - endPositionToBox).Length() * 2;
                             // Burned matches are only woken here, never flicked. Only unremoved
                             // matches count toward flickedMatchesCount, which
                             // flickMatchAnim_Completed later decrements.
@@ -671,7 +671,7 @@ namespace MatchRemoveGame2NameSpace
                                 match.Awake();
                             else if (!match.IsRemoved())
                             {
-                                match.Flicked(from, mid, end, endPositionToSleeping, 0, duration, match.GetRotation(), endRotation, flickMatchAnim_Completed, dTexture);
+                                match.Flicked(from, mid, endPositionToSleeping, endPositionToBox, 0, duration, match.GetRotation(), endRotation, flickMatchAnim_Completed, dTexture);
                                 flickedMatchesCount++;
                             }
                         }
@@ -687,7 +687,6 @@ namespace MatchRemoveGame2NameSpace
                     // the buttons sit after the level's own objects.
                     if (random.Next(0, 20) == 0)
                     {
-                        int num = numberOfObjects;
                         int step = random.Next(0, 7);
                         int but = 0;
                         switch (step)
@@ -716,7 +715,7 @@ namespace MatchRemoveGame2NameSpace
                         }
                         // When the toggled button reports state 0, every match still in play below
                         // y = 500 is woken, so the bottom rows react to the change.
-                        if (level.objects[but + num].uu_ChangeState() == 0)
+                        if (level.objects[but + numberOfObjects].uu_ChangeState() == 0)
                         {
                             foreach (Screens.GamePlayScreen.Match match in level.matches)
                                 if (!match.IsRemoved() && match.GetPosition().Y > 500)
@@ -1052,7 +1051,6 @@ namespace MatchRemoveGame2NameSpace
                 Vector2 position = new Vector2(input.TouchState[index].Position.X - ScreenManager.InputTranslate.X, input.TouchState[index].Position.Y - ScreenManager.InputTranslate.Y);
                 position.X *= ScreenManager.SimpleInputScaleX();
                 position.Y *= ScreenManager.SimpleInputScaleY();
-                    Point point = Global.Vector2ToPoint(position);
 
                     TouchLocationState boxTouch = matchBox.TouchEvent(position, state);
                     if (selectedMatch != null)
@@ -1071,11 +1069,11 @@ namespace MatchRemoveGame2NameSpace
                                 // The flick target is the drag point plus one fifth of the flick
                                 // velocity. A delta of (1000, -500) aims the arc 200 px right and
                                 // 100 px up from the finger.
-                                Vector2 end = selectedObjectPosition + delta / 5;
+                                Vector2 flickWayPoint = selectedObjectPosition + delta / 5;
                                 Vector2 endPositionToSleeping = matchBoxPosition + Global.RotateVector(new Vector2(0, 130), Vector2.Zero, matchBoxRotation);
                                 Vector2 endPositionToBox = matchBoxPosition + Global.RotateVector(new Vector2(0, 100), Vector2.Zero, matchBoxRotation);
                                 float endRotation = matchBoxRotation - MathHelper.Pi;
-                                selectedMatch.Flicked(from, end, endPositionToSleeping, endPositionToBox, 0, 1000, selectedObjectRotation, endRotation, flickMatchAnim_Completed, dTexture);
+                                selectedMatch.Flicked(from, flickWayPoint, endPositionToSleeping, endPositionToBox, 0, 1000, selectedObjectRotation, endRotation, flickMatchAnim_Completed, dTexture);
                                 flickedMatchesCount++;
                             }
                             // Put the match into the box immediately
@@ -1217,12 +1215,12 @@ namespace MatchRemoveGame2NameSpace
                 darkShadowFactor = .65f;
 
             // The background is cropped horizontally to the screen's aspect ratio. For a 480x800
-            // view and a 768x1024 image, scaleBG = 480 * 1024 / (800 * 768) = 0.8, cropHeight =
+            // view and a 768x1024 image, scaleBG = 480 * 1024 / (800 * 768) = 0.8, cropWidth =
             // 614 and the crop starts 77 px in. Shake offsets shift the crop window.
             float scaleBG = ((float)view.Width * backgroundTexture.Height) / ((float)view.Height * backgroundTexture.Width);
-            int cropHeight = (int)(backgroundTexture.Width * scaleBG);
-            int top = (int)((backgroundTexture.Width - cropHeight) / 2f);
-            Rectangle bgRectangle = new Rectangle(top - xOffset, 0 - yOffset, backgroundTexture.Width - top, backgroundTexture.Height); // top left button
+            int cropWidth = (int)(backgroundTexture.Width * scaleBG);
+            int left = (int)((backgroundTexture.Width - cropWidth) / 2f);
+            Rectangle bgRectangle = new Rectangle(left - xOffset, 0 - yOffset, backgroundTexture.Width - left, backgroundTexture.Height); // top left button
 
             Vector2 visibleCenter = new Vector2(view.Width / 2f, view.Height / 2f);
             Vector2 bgtOrigin = new Vector2(backgroundTexture.Bounds.Center.X, backgroundTexture.Bounds.Center.Y);
@@ -1265,17 +1263,17 @@ namespace MatchRemoveGame2NameSpace
                 spriteBatch.Draw(backgroundTexture2, new Vector2(-42f, 53f), backgroundTexture2.Bounds, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, .96f);
                 Vector2 uu_origin = Vector2.Zero - new Vector2(ScreenManager.xOffset, ScreenManager.yOffset);
                 float scaleFG = (float)ScreenManager.virtualHeight / foregroundTexture.Height;
-                Vector2 newbg = new Vector2(foregroundTexture.Width * scaleFG, scaleFG);
+                Vector2 filterScale = new Vector2(foregroundTexture.Width * scaleFG, scaleFG);
                 // The pack 4 filter follows the needle: black below 0.6, red below 0.89, then both
                 // stacked. All are faded by the pulsing uu_foreground.
                 if (gaugeRotation < .6f)
-                    spriteBatch.Draw(foregroundTexture, uu_origin, foregroundTexture.Bounds, new Color(170, 170, 170) * uu_foreground, 0, Vector2.Zero, newbg, SpriteEffects.None, 0.05f);
+                    spriteBatch.Draw(foregroundTexture, uu_origin, foregroundTexture.Bounds, new Color(170, 170, 170) * uu_foreground, 0, Vector2.Zero, filterScale, SpriteEffects.None, 0.05f);
                 else if (gaugeRotation < .89f)
-                    spriteBatch.Draw(foregroundTexture2, uu_origin, foregroundTexture2.Bounds, new Color(255, 255, 255) * uu_foreground, 0, Vector2.Zero, newbg, SpriteEffects.None, 0.05f);
+                    spriteBatch.Draw(foregroundTexture2, uu_origin, foregroundTexture2.Bounds, new Color(255, 255, 255) * uu_foreground, 0, Vector2.Zero, filterScale, SpriteEffects.None, 0.05f);
                 else
                 {
-                    spriteBatch.Draw(foregroundTexture, uu_origin, foregroundTexture.Bounds, new Color(255, 255, 255) * uu_foreground, 0, Vector2.Zero, newbg, SpriteEffects.None, 0.05f);
-                    spriteBatch.Draw(foregroundTexture2, uu_origin, foregroundTexture2.Bounds, new Color(255, 255, 255) * uu_foreground, 0, Vector2.Zero, newbg, SpriteEffects.None, 0.05f);
+                    spriteBatch.Draw(foregroundTexture, uu_origin, foregroundTexture.Bounds, new Color(255, 255, 255) * uu_foreground, 0, Vector2.Zero, filterScale, SpriteEffects.None, 0.05f);
+                    spriteBatch.Draw(foregroundTexture2, uu_origin, foregroundTexture2.Bounds, new Color(255, 255, 255) * uu_foreground, 0, Vector2.Zero, filterScale, SpriteEffects.None, 0.05f);
                 }
             }
             foreach (Screens.GamePlayScreen.Floor floor in level.floors)
@@ -1296,17 +1294,17 @@ namespace MatchRemoveGame2NameSpace
                 bounceStep = 1;
             // The counter image is a vertical digit strip with 30 px between digits, read upward
             // from y = 302. scorechanged adds the roll offset while a new value animates in.
-            Rectangle counterOnes = new Rectangle(0, 302 - ((30 * (matchesToDrop / 10)) + (bounceStep * scorechanged)), 33, 33);
-            Rectangle counterTens = new Rectangle(0, 302 - ((30 * (matchesToDrop % 10)) + scorechanged), 33, 33);
+            Rectangle counterTens = new Rectangle(0, 302 - ((30 * (matchesToDrop / 10)) + (bounceStep * scorechanged)), 33, 33);
+            Rectangle counterOnes = new Rectangle(0, 302 - ((30 * (matchesToDrop % 10)) + scorechanged), 33, 33);
             // Once bonus drops start, one digit shows a fixed strip cell and the other counts
             // bonus drops.
             if (bonusDrops > 0)
             {
-                counterOnes = new Rectangle(0, 332, 33, 33);
-                counterTens = new Rectangle(0, 302 - ((30 * bonusDrops) - scorechanged), 33, 33);
+                counterTens = new Rectangle(0, 332, 33, 33);
+                counterOnes = new Rectangle(0, 302 - ((30 * bonusDrops) - scorechanged), 33, 33);
             }
             if ((bonusDrops == 1) && (scorechanged != 0))
-                counterOnes = new Rectangle(0, 322, 33, 33);
+                counterTens = new Rectangle(0, 322, 33, 33);
             // The 5 check comes before the 25 check, so the two steps take separate frames.
             if (scorechanged == 5)
                 scorechanged = 0;
@@ -1323,8 +1321,8 @@ namespace MatchRemoveGame2NameSpace
 
             {
                 spriteBatch.Draw(counterGreen, new Vector2(172 - ScreenManager.xOffset, 718 + ScreenManager.yOffset), counterGreen.Bounds, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.40f);
-                spriteBatch.Draw(counterTexture, new Vector2(85 - ScreenManager.xOffset, 726 + ScreenManager.yOffset), counterOnes, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.40f);
-                spriteBatch.Draw(counterTexture, new Vector2(123 - ScreenManager.xOffset, 726 + ScreenManager.yOffset), counterTens, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.40f);
+                spriteBatch.Draw(counterTexture, new Vector2(85 - ScreenManager.xOffset, 726 + ScreenManager.yOffset), counterTens, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.40f);
+                spriteBatch.Draw(counterTexture, new Vector2(123 - ScreenManager.xOffset, 726 + ScreenManager.yOffset), counterOnes, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.40f);
                 spriteBatch.Draw(counterTopTexture, new Vector2(0f - ScreenManager.xOffset, 696 + ScreenManager.yOffset), counterTopTexture.Bounds, Color.White, 0, Vector2.Zero, 1f, SpriteEffects.None, 0.35f);
             }
             matchBox.Draw(spriteBatch);
@@ -1490,8 +1488,8 @@ namespace MatchRemoveGame2NameSpace
 
                 // The singular word is chosen only when exactly 2 matches are boxed, which the
                 // text reports as 1 more point.
-                String index = removedMatches == 2 ? Localization.String_Help_Point : Localization.String_Help_Points;
-                String showDist = String.Format(Localization.String_Help_YouNeedMorePoints, removedMatches - 1, index);
+                String pointWord = removedMatches == 2 ? Localization.String_Help_Point : Localization.String_Help_Points;
+                String showDist = String.Format(Localization.String_Help_YouNeedMorePoints, removedMatches - 1, pointWord);
                 pos = Global.GetStringDrawPosition(showDist, gameFont);
                 spriteBatch.DrawString(gameFont, showDist, new Vector2(240 - ScreenManager.xOffset, 545) + pos, new Color(60, 60, 60) * alpha, 0, Vector2.Zero, 1.0f, SpriteEffects.None, 0.99f);
                 spriteBatch.Draw(arrowTexture, new Vector2(150 - ScreenManager.xOffset, 700), new Rectangle(0, 500, 20, 150 + (int)pos.Y), Color.White * alpha, 3.5f, Vector2.Zero, 1, SpriteEffects.None, 0.99f);

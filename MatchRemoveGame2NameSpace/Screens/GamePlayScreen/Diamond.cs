@@ -75,9 +75,9 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             width = diamondTexture.Width;
             // Radius is half the texture width, in meters.
             float circleRadius = Global.ToMeter(width / 2.0f);
-            float polygonRadius = 0.35f;
-            // An 8-sided polygon with a 0.35 skin radius stands in for a circle.
-            PolygonShape circleShape = new PolygonShape(PolygonTools.CreateCircle(circleRadius, 8), polygonRadius);
+            float density = 0.35f;
+            // An 8-sided polygon of density 0.35 stands in for a circle.
+            PolygonShape circleShape = new PolygonShape(PolygonTools.CreateCircle(circleRadius, 8), density);
             Fixture circleFixture = body.CreateFixture(circleShape);
             circleFixture.Restitution = 0.2f;
             circleFixture.Friction = 0.15f;
@@ -229,8 +229,8 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 float threshold = 4.0f;
 
                 int soundID = 0;
-                bool looping = false;
-                bool waitOnEnd = false;
+                bool allowQueue = false;
+                bool mustPlayNow = false;
 
                 soundID = diamondSoundID;
 
@@ -246,7 +246,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 {
                     if (soundID != 0)
                     {
-                        audioPolicy.PlaySound(soundID, volume, pan, looping, waitOnEnd);
+                        audioPolicy.PlaySound(soundID, volume, pan, allowQueue, mustPlayNow);
                     }
                 }
             }

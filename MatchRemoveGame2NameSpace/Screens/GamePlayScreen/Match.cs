@@ -175,9 +175,9 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             float w = normalTexture.Width - 10;
             float h = normalTexture.Height - 8 - 4;  // Make the rectangle body 4 height shorter than texture.
             Vector2 center = new Vector2(0f,4f);
-            float deprh = 0.71f;
+            float density = 0.71f;
             FarseerPhysics.Collision.Shapes.PolygonShape polygonShape1 = new PolygonShape(
-                PolygonTools.CreateRectangle(Global.ToMeter(w) / 2f, Global.ToMeter(h) / 2f, Global.ToMeter(center), 0), deprh);
+                PolygonTools.CreateRectangle(Global.ToMeter(w) / 2f, Global.ToMeter(h) / 2f, Global.ToMeter(center), 0), density);
 
 
             Fixture fixture = matchBody.CreateFixture(polygonShape1);
@@ -192,9 +192,9 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             // Puts the circle centre 5 pixels below the top of the trimmed height. For a texture
             // 100 high that is -(92)/2 + 5 = -41.
             center = new Vector2(0f, -(normalTexture.Height - 8) / 2 + 5);
-            deprh = 2.002f;
+            density = 2.002f;
 
-            CircleShape polyCircle1 = new CircleShape(Global.ToMeter(w) / 2f, deprh);
+            CircleShape polyCircle1 = new CircleShape(Global.ToMeter(w) / 2f, density);
             polyCircle1.Position = Global.ToMeter(center);
 
 
@@ -291,8 +291,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
         public Vector2 GetPosition()
         {
             // Converts from physics meters to screen pixels.
-            Vector2 position = Global.ToPixel(matchBody.Position);
-            return new Vector2(position.X, position.Y);
+            return Global.ToPixel(matchBody.Position);
         }
 
         public float GetRotation()
@@ -358,18 +357,16 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 
                 float collisionThreshold = 4;
 
-                float normalVel = relVelMagnitude;
-
                 collisionImpact = Math.Abs(relVelMagnitude);
                 // The speed is squared when above 0.5. For example, 3 m/s gives an impact of 9,
                 // and 0.4 gives 0.4.
-                collisionImpact *= normalVel > 0.5 ? normalVel : 1;
+                collisionImpact *= relVelMagnitude > 0.5 ? relVelMagnitude : 1;
 
 
                 int audioID = 0;
 
-                bool loop = false;
-                bool paused = false;
+                bool allowQueue = false;
+                bool mustPlayNow = false;
 
 
                 // Uses the angular velocity cached in Update from the previous step. Slow spins
@@ -503,7 +500,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 // No sound plays for an unmatched object type (audioID stays 0) or for a hit at or
                 // below the threshold.
                 if (collisionImpact > collisionThreshold && audioID != 0)
-                    audioPolicy.PlaySound(audioID, volume, pan, loop, paused);
+                    audioPolicy.PlaySound(audioID, volume, pan, allowQueue, mustPlayNow);
             }
             else
             {
@@ -691,7 +688,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
 
                         // The exponent 0.7 makes the spin fast at first and slow near the end. For
                         // example, at t = 0.5 about 62% of the rotation is done.
-                        anim_rotation = anim_rotation_start + (float)Math.Pow((double)t, 0.7) * (anim_rotation_end - anim_rotation_start);
+                        anim_rotation = anim_rotation_start + (float)Math.Pow(t, 0.7) * (anim_rotation_end - anim_rotation_start);
                     }
                     else
                     {
@@ -800,7 +797,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                 {
                     if (anim_texture != null)
                     {
-                        texture = anim_texture[(int)((float)(anim_texture.Count() - 1) * ((float)anim_elapsed / (float)anim_duration))];
+                        texture = anim_texture[(int)((anim_texture.Count() - 1) * ((float)anim_elapsed / (float)anim_duration))];
                     }
                 }
 
@@ -815,7 +812,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             }
             else if (matchState == MatchStates.Burned)
             {
-                Texture2D texture = burnTexture[(int)((float)(burnTexture.Count() - 1) * ((float)anim_elapsed / (float)anim_duration))];
+                Texture2D texture = burnTexture[(int)((burnTexture.Count() - 1) * ((float)anim_elapsed / (float)anim_duration))];
                 // Origin is set so the burn frames stay anchored to the match's pivot at the base
                 // of the frame as the flame frames change.
                 Vector2 origin = new Vector2(Global.GetTextureCentroid(texture).X, texture.Height - Global.GetTextureCentroid(normalTexture).Y);
