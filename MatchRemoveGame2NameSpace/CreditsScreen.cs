@@ -273,7 +273,7 @@ namespace MatchRemoveGame2NameSpace
                         // speed.
                         slowMotionModifier -= ms / 1500.0f;
                         slowMotionModifier = MathHelper.Clamp(slowMotionModifier, 0, 1);
-                        slowMotionCurve = (float)Math.Pow((double)slowMotionModifier, 2.0);
+                        slowMotionCurve = (float)Math.Pow(slowMotionModifier, 2.0);
                     }
                 }
                 else if (slowMotionModifier < 1)
@@ -283,13 +283,13 @@ namespace MatchRemoveGame2NameSpace
                     slowMotionCurve = slowMotionModifier;
                 }
 
-                float physics = elapsedPhysicsTime * 0.001f;
+                float elapsedPhysicsSeconds = elapsedPhysicsTime * 0.001f;
 
                 // At zero the world is frozen; the step is skipped rather than passing a zero
                 // timestep.
                 if (slowMotionCurve > 0)
                 {
-                    world.Step(physics);
+                    world.Step(elapsedPhysicsSeconds);
                 }
 
                 // Check for objects that are out of sight (eg. fell down to bottom) and remove them
@@ -416,8 +416,8 @@ namespace MatchRemoveGame2NameSpace
                         case CreditsEventType.AddString:
                             float totalWidth = 0.0f;
                             // Big strings use 30-unit spaces; letters never get extra gaps, since
-                            // previousLetterWidth is 0 for every size.
-                            float previousLetterWidth = 2.0f;
+                            // letterGap is 0 for every size.
+                            float letterGap = 2.0f;
                             float spaceWidth = 2.0f;
 
                             List<CreditsObject> creditsObjList = new List<CreditsObject>();
@@ -425,21 +425,21 @@ namespace MatchRemoveGame2NameSpace
 
                             if (creditsEvent.objectSize == CreditsObject.Size.Small)
                             {
-                                previousLetterWidth = 0.0f;
+                                letterGap = 0.0f;
                                 spaceWidth = 10.0f;
                             }
                             else if (creditsEvent.objectSize == CreditsObject.Size.Medium)
                             {
-                                previousLetterWidth = 0.0f;
+                                letterGap = 0.0f;
                                 spaceWidth = 20.0f;
                             }
                             else
                             {
-                                previousLetterWidth = 0.0f;
+                                letterGap = 0.0f;
                                 spaceWidth = 30.0f;
                             }
 
-                            float previousWidth = 0.0f;
+                            float gap = 0.0f;
                             // First pass only measures the string; bodies are created in the
                             // second pass once the start position is known.
                             foreach (char letter in creditsEvent.textString)
@@ -467,9 +467,9 @@ namespace MatchRemoveGame2NameSpace
                                 letterWidthList.Add(width);
 
                                 // Total width is the sum of glyph widths plus space widths;
-                                // previousWidth adds a gap before every character but the first.
-                                totalWidth += width + previousWidth;
-                                previousWidth = previousLetterWidth;
+                                // gap is added before every character but the first.
+                                totalWidth += width + gap;
+                                gap = letterGap;
                             }
 
                             float xPos = creditsEvent.p1;
@@ -482,20 +482,20 @@ namespace MatchRemoveGame2NameSpace
                                 xPos -= totalWidth;
                             }
                             float previousCharacterWidthHalved = 0.0f;
-                            previousWidth = 0.0f;
+                            gap = 0.0f;
                             for (int i = 0; i < creditsObjList.Count; i++)
                             {
                                 float width = letterWidthList[i] / 2.0f;
                                 // Each position is a glyph centre: half the previous width plus
                                 // half this one. E.g. widths 20 and 30 from x=100 give centres 110
                                 // and 135.
-                                xPos += previousCharacterWidthHalved + width + previousWidth;
+                                xPos += previousCharacterWidthHalved + width + gap;
                                 if (creditsObjList[i] != null)
                                 {
                                     creditsObjList[i].InitializePhysics(world, new Vector2(xPos, creditsEvent.p2), creditsEvent.p3);
                                 }
                                 previousCharacterWidthHalved = width;
-                                previousWidth = previousLetterWidth;
+                                gap = letterGap;
                             }
                             // Clearing these lists does not touch the objects, which stay owned by
                             // creditsObjectList.

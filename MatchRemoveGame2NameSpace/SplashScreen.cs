@@ -168,7 +168,7 @@ namespace MatchRemoveGame2NameSpace
                     {
                         // The modifier falls linearly from 1 to 0 over 1500 ms of real time once
                         // SlowDown fires, and is clamped so it never goes negative.
-                        slowMotionModifier -= (float)elapsedTime / 1500.0f;
+                        slowMotionModifier -= elapsedTime / 1500.0f;
                         slowMotionModifier = MathHelper.Clamp(slowMotionModifier, 0, 1);
                         // Squaring eases the slowdown in: at modifier 0.5 (750 ms in) physics runs
                         // at 0.25 speed, and at 0 it freezes completely.
@@ -186,13 +186,13 @@ namespace MatchRemoveGame2NameSpace
                     }
                 }
 
-                float elapsedPhysicsTimeMSF = ((float)elapsedPhysicsTime * 0.001f);
+                float elapsedPhysicsSeconds = elapsedPhysicsTime * 0.001f;
 
                 // With the curve at 0 the world is not stepped at all, which holds every body
                 // frozen until the next SpeedUp.
                 if (slowMotionCurve > 0)
                 {
-                    world.Step(elapsedPhysicsTimeMSF);
+                    world.Step(elapsedPhysicsSeconds);
                 }
 
                 // The list is walked backwards so RemoveAt does not shift the elements still to be
@@ -409,32 +409,32 @@ namespace MatchRemoveGame2NameSpace
                         case SplashEventType.AddString:
                             {
                                 float length = 0;
-                                float space1;
-                                float space2;
+                                float letterGap;
+                                float spaceWidth;
 
                                 List<CreditsObject> stringList = new List<CreditsObject>();
                                 List<float> widthList = new List<float>();
 
-                                // space1 is the gap added between adjacent glyphs and space2 is
+                                // letterGap is the gap added between adjacent glyphs and spaceWidth is
                                 // the width given to a space character; bigger sizes get narrower
                                 // spaces.
                                 if (splashEvent.objectSize == CreditsObject.Size.Big)
                                 {
-                                    space1 = 0;
-                                    space2 = 10;
+                                    letterGap = 0;
+                                    spaceWidth = 10;
                                 }
                                 else if (splashEvent.objectSize == CreditsObject.Size.Medium)
                                 {
-                                    space1 = 0;
-                                    space2 = 20;
+                                    letterGap = 0;
+                                    spaceWidth = 20;
                                 }
                                 else
                                 {
-                                    space1 = 0;
-                                    space2 = 30;
+                                    letterGap = 0;
+                                    spaceWidth = 30;
                                 }
 
-                                float space = 0;
+                                float gap = 0;
 
                                 foreach (char c in splashEvent.textString)
                                 {
@@ -455,17 +455,17 @@ namespace MatchRemoveGame2NameSpace
                                     }
                                     else
                                     {
-                                        width = space2;
+                                        width = spaceWidth;
                                     }
 
                                     stringList.Add(creditsObject);
                                     widthList.Add(width);
 
-                                    // space is 0 for the first character and space1 afterwards, so
-                                    // the total has no leading gap: "AB" is width(A) + space1 +
+                                    // gap is 0 for the first character and letterGap afterwards, so
+                                    // the total has no leading gap: "AB" is width(A) + letterGap +
                                     // width(B).
-                                    length = length + width + space;
-                                    space = space1;
+                                    length = length + width + gap;
+                                    gap = letterGap;
                                 }
 
                                 float x = splashEvent.p1;
@@ -483,7 +483,7 @@ namespace MatchRemoveGame2NameSpace
 
                                 float previousWidth = 0;
 
-                                space = 0;
+                                gap = 0;
 
                                 for (int i = 0; i < stringList.Count; i++)
                                 {
@@ -493,7 +493,7 @@ namespace MatchRemoveGame2NameSpace
                                     // previous centre by half of each width plus the gap. With
                                     // widths 20 and 30 starting at x = 100, the centres land at
                                     // 110 and 135.
-                                    x = x + previousWidth + currentWidth + space;
+                                    x = x + previousWidth + currentWidth + gap;
 
                                     if (stringList[i] != null)
                                     {
@@ -505,7 +505,7 @@ namespace MatchRemoveGame2NameSpace
 
                                     previousWidth = currentWidth;
 
-                                    space = space1;
+                                    gap = letterGap;
                                 }
 
                                 stringList.Clear();
@@ -547,7 +547,7 @@ namespace MatchRemoveGame2NameSpace
             // screen switch happens here in input handling.
             if (exitScreen)
             {
-                ExitCreditsScreen();
+                ExitSplashScreen();
             }
         }
 
@@ -556,7 +556,7 @@ namespace MatchRemoveGame2NameSpace
             ScreenManager.Game.Exit();
         }
 
-        private void ExitCreditsScreen()
+        private void ExitSplashScreen()
         {
             // Every credits body is removed from the physics world before the screen leaves, and
             // then the list is cleared.

@@ -202,13 +202,13 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             //烟灰缸
             else if (type == 6)
             {
-                Vector2[] vector = new Vector2[] { Global.ToMeter(new Vector2(-45, -3)), Global.ToMeter(new Vector2(-38, -9)),
+                Vector2[] cylinderPoints = new Vector2[] { Global.ToMeter(new Vector2(-45, -3)), Global.ToMeter(new Vector2(-38, -9)),
                                                     Global.ToMeter(new Vector2(0, -8)), Global.ToMeter(new Vector2(53, 5)),
                                                     Global.ToMeter(new Vector2(-2, 17)), Global.ToMeter(new Vector2(-37, 16)),
                                                     Global.ToMeter(new Vector2(-45, 11))};
                 body = BodyFactory.CreateBody(world, Global.ToMeter(new Vector2(x, y)), this);
 
-                Vertices cylinder = new Vertices(vector);
+                Vertices cylinder = new Vertices(cylinderPoints);
                 PolygonShape cyShape = new PolygonShape(cylinder, 0);
                 Fixture cyFixture = body.CreateFixture(cyShape);
                 cyFixture.Restitution = 0.08f;
@@ -226,7 +226,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             else if (type == 8)
             {
                 //the third parameter is default mass, is not useful here since it's static
-                float rad = Global.ToMeter((float)width / 2);
+                float rad = Global.ToMeter(width / 2);
                 body = BodyFactory.CreateCircle(world, rad, 0, Global.ToMeter(new Vector2(x, y)), this);
                 body.Restitution = 0.5f;
                 body.Friction = 0.1f;
@@ -234,7 +234,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
             else if (type == 9)
             {
                 //the third parameter is default mass, is not useful here since it's static
-                float rad = Global.ToMeter((float)width / 2);
+                float rad = Global.ToMeter(width / 2);
                 body = BodyFactory.CreateCircle(world, rad, 0, Global.ToMeter(new Vector2(x, y)), this);
                 body.Restitution = 0.5f;
                 body.Friction = 0.1f;
@@ -355,11 +355,11 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                     // half, so the pencil stays centred on the body. Example: 365 to 265 gives a
                     // change of -100, so the tip moves 50 px right and the back and eraser move 50
                     // px left.
-                    move.X = Global.ToMeter((float)((objectWidth - width) / -2));
+                    move.X = Global.ToMeter((objectWidth - width) / -2);
                     ((PolygonShape)body.FixtureList[0].Shape).Vertices.Translate(ref move);
-                    move.X = Global.ToMeter((float)((objectWidth - width) / 2));
+                    move.X = Global.ToMeter((objectWidth - width) / 2);
                     ((PolygonShape)body.FixtureList[2].Shape).Vertices.Translate(ref move);
-                    move.X = Global.ToMeter((float)((objectWidth - width) / 2));
+                    move.X = Global.ToMeter((objectWidth - width) / 2);
                     ((PolygonShape)body.FixtureList[3].Shape).Vertices.Translate(ref move);
                     // The middle rectangle is (width - 115) px long, which is 250 at 365. Example:
                     // 365 to 265 gives scaleX = 150 / 250 = 0.6, so the middle becomes 150 px. The
@@ -428,7 +428,7 @@ namespace MatchRemoveGame2NameSpace.Screens.GamePlayScreen
                     new Rectangle((int)(365 - width), 0, (int)(width - 115), pencilTexture[1].Height),
                     Color.White,
                     body.Rotation,
-                    new Vector2(125 - (int)((365 - width) / 2), (int)pencilTexture[1].Height / 2),
+                    new Vector2(125 - (int)((365 - width) / 2), pencilTexture[1].Height / 2),
                     1f,
                     SpriteEffects.None,
                     0.59f);

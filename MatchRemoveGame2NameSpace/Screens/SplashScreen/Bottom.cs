@@ -56,13 +56,13 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
             float height = 53;
            
             Vector2 rectangleCenter = new Vector2(0, 0);
-            float rectangleRotation = 0;
+            float density = 0;
 
             PolygonShape polygonShape = new PolygonShape(FarseerPhysics.Common.
                 PolygonTools.CreateRectangle(Global.ToMeter(width) / 2, 
                                              Global.ToMeter(height) / 2,
                                              Global.ToMeter(rectangleCenter),
-                                             0), rectangleRotation);
+                                             0), density);
             
             Fixture fixture = body.CreateFixture(polygonShape);
             fixture.Restitution = 0.3f;

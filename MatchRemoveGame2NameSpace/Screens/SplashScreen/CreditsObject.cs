@@ -308,7 +308,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
         private int GlyphUmlautHeight(char glyph, Size size)
         {
             int height = 0;
-            if (glyph == 196 || glyph == 197 || glyph == 214)
+            if (glyph == 'Ä' || glyph == 'Å' || glyph == 'Ö')
             {
                 switch (size)
                 {
@@ -318,7 +318,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                     default: height = 0; break;
                 }
             }
-            else if (glyph == 211 || glyph == 205)
+            else if (glyph == 'Ó' || glyph == 'Í')
             {
                 switch (size)
                 {
@@ -356,9 +356,9 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                         CircleShape brightEndShape = new CircleShape(Global.ToMeter(width - 2) / 2, 2f);
                         brightEndShape.Position = Global.ToMeter(new Vector2(0, (texture[0].Height - 8) / -2 + 5));
 
-                        Fixture nothing = body.CreateFixture(shape);
-                        nothing.Restitution = 0.2f;
-                        nothing.Friction = 0.15f;
+                        Fixture stickFixture = body.CreateFixture(shape);
+                        stickFixture.Restitution = 0.2f;
+                        stickFixture.Friction = 0.15f;
 
                         Fixture bright = body.CreateFixture(brightEndShape);
                         bright.Restitution = 0.1f;
@@ -374,9 +374,9 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                         CircleShape brightEndShape = new CircleShape(Global.ToMeter(width - 8) / 2, 2f);
                         brightEndShape.Position = Global.ToMeter(new Vector2(0, -((texture[0].Height - 8) / 2) + 5));
 
-                        Fixture nothing = body.CreateFixture(shape);
-                        nothing.Restitution = 0.2f;
-                        nothing.Friction = 0.15f;
+                        Fixture stickFixture = body.CreateFixture(shape);
+                        stickFixture.Restitution = 0.2f;
+                        stickFixture.Friction = 0.15f;
 
                         Fixture bright = body.CreateFixture(brightEndShape);
                         bright.Restitution = 0.1f;
@@ -712,7 +712,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                         Global.GetTextureCentroid(shadowTexture[0]) + new Vector2(155 - (int)((365 - width) / 2), 0), 1f, SpriteEffects.None, 0.6f);
 
                     spriteBatch.Draw(shadowTexture[1], Global.GetBodyDrawPosition(body) + new Vector2(-6, 8), new Rectangle((int)(365 - width), 0, (int)(width - 115), shadowTexture[1].Height), Color.White, body.Rotation,
-                        new Vector2((int)(125 - (int)((365 - width) / 2)), shadowTexture[1].Height / 2 + 0.5f), 1f, SpriteEffects.None, 0.6f);
+                        new Vector2(125 - (int)((365 - width) / 2), shadowTexture[1].Height / 2 + 0.5f), 1f, SpriteEffects.None, 0.6f);
 
                     spriteBatch.Draw(shadowTexture[2], Global.GetBodyDrawPosition(body) + new Vector2(-6, 8), shadowTexture[2].Bounds, Color.White, body.Rotation,
                         Global.GetTextureCentroid(shadowTexture[2]) + new Vector2(-151 + (int)((366 - width) / 2), 0), 1f, SpriteEffects.None, 0.6f);
@@ -721,7 +721,7 @@ namespace MatchRemoveGame2NameSpace.Screens.SplashScreen
                         Global.GetTextureCentroid(texture[0]) + new Vector2(155 - (int)((365 - width) / 2), 0), 1f, SpriteEffects.None, 0.59f);
 
                     spriteBatch.Draw(texture[1], Global.GetBodyDrawPosition(body), new Rectangle((int)(365 - width), 0, (int)(width - 115), texture[1].Height), Color.White, body.Rotation,
-                        new Vector2((int)(125 - (int)((365 - width) / 2)), texture[1].Height / 2), 1f, SpriteEffects.None, 0.59f);
+                        new Vector2(125 - (int)((365 - width) / 2), texture[1].Height / 2), 1f, SpriteEffects.None, 0.59f);
 
                     spriteBatch.Draw(texture[2], Global.GetBodyDrawPosition(body), texture[2].Bounds, Color.White, body.Rotation,
                         Global.GetTextureCentroid(texture[2]) + new Vector2(-150 + (int)((365 - width) / 2), 0), 1f, SpriteEffects.None, 0.59f);
