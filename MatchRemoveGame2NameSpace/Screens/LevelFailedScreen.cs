@@ -35,7 +35,7 @@ namespace MatchRemoveGame2NameSpace.Screens
             hintButton.Tapped += new EventHandler<EventArgs>(hintButton_Tapped);
             MenuButtons.Add(hintButton);
 
-            y += 90;
+            y += dy;
 
             LabelButton exitButton = new LabelButton(new Vector2(105f, 450 + y), Localization.String_Button_ExitLevel);
             exitButton.Tapped += new EventHandler<EventArgs>(exitButton_Tapped);

@@ -143,11 +143,11 @@ namespace MatchRemoveGame2NameSpace.Screens
 			this.productID = "";
 			this.purchaseOptions = new List<PurchaseScreen.PurchaseType>();
 			this.rand = new Random();
-			List<Vector2> obj = new List<Vector2>();
-			obj.Add(new Vector2(310f, 610f));
-			obj.Add(new Vector2(140f, 140f));
-			obj.Add(new Vector2(0f, 0f));
-			this.stampPosList = obj;
+			List<Vector2> stampPositions = new List<Vector2>();
+			stampPositions.Add(new Vector2(310f, 610f));
+			stampPositions.Add(new Vector2(140f, 140f));
+			stampPositions.Add(new Vector2(0f, 0f));
+			this.stampPosList = stampPositions;
 			base.IsSerializable = false;
 			base.IsPopup = popup;
 			base.EnabledGestures = GestureType.Tap;
@@ -306,38 +306,38 @@ namespace MatchRemoveGame2NameSpace.Screens
 				this.buttonTexture = this.content.Load<Texture2D>("graphics/close_button");
 				this.font = base.ScreenManager.titleFont;
 				this.priceFont = this.content.Load<SpriteFont>("pricefont");
-				Vector2 vector = new Vector2(232f, 375f);
-				Vector2 vector2 = new Vector2(375f, 70f);
+				Vector2 textCenter = new Vector2(232f, 375f);
+				Vector2 textBoxSize = new Vector2(375f, 70f);
 				this.titleScale = Vector2.One;
 				this.descriptionScale = new Vector2(0.6f, 0.6f);
 				// The title and description are fitted into a 375-unit-wide box with a 10-unit
 				// margin. Example: a title measuring 730 gets an X scale of 0.5. X is capped at
 				// the fixed Y scale, which is 1 for the title and 0.6 for the description.
-				float x = (float)((vector2.X - 10f) / (float)this.font.MeasureString(this.titleString).X);
-				float x2 = (float)((vector2.X - 10f) / (float)this.font.MeasureString(this.descriptionString).X);
-				this.titleScale.X = Math.Min(x, this.titleScale.Y);
-				this.titlePos = new Vector2(vector.X, vector.Y - 15f) + Global.GetStringDrawPosition(this.titleString, this.font) * this.titleScale;
-				this.descriptionScale.X = Math.Min(x2, this.descriptionScale.Y);
-				this.descriptionPos = new Vector2(vector.X, vector.Y + 19f) + Global.GetStringDrawPosition(this.descriptionString, this.font) * this.descriptionScale;
+				float titleScaleX = (textBoxSize.X - 10f) / this.font.MeasureString(this.titleString).X;
+				float descriptionScaleX = (textBoxSize.X - 10f) / this.font.MeasureString(this.descriptionString).X;
+				this.titleScale.X = Math.Min(titleScaleX, this.titleScale.Y);
+				this.titlePos = new Vector2(textCenter.X, textCenter.Y - 15f) + Global.GetStringDrawPosition(this.titleString, this.font) * this.titleScale;
+				this.descriptionScale.X = Math.Min(descriptionScaleX, this.descriptionScale.Y);
+				this.descriptionPos = new Vector2(textCenter.X, textCenter.Y + 19f) + Global.GetStringDrawPosition(this.descriptionString, this.font) * this.descriptionScale;
 				this.buttonPos = new Vector2(420f + base.ScreenManager.xOffset, 10f - base.ScreenManager.yOffset);
 				this.stampList = new List<PurchaseScreen.PriceStampData>();
 				if (this.showStamps)
 				{
 					IAPStore iAPStore = IAPStore.None;
-					int num = 0;
-					foreach (IAPStore current in availableStoreList)
+					int stampIndex = 0;
+					foreach (IAPStore store in availableStoreList)
 					{
 						PurchaseScreen.PriceStampData priceStampData = new PurchaseScreen.PriceStampData();
-						priceStampData.storeID = current;
+						priceStampData.storeID = store;
 						priceStampData.state = PurchaseScreen.PriceStampState.PriceRequested;
 						// Stamp slots come from stampPosList in order, one per store returned by
 						// the purchase manager.
-						priceStampData.stampPos = this.stampPosList[num++];
+						priceStampData.stampPos = this.stampPosList[stampIndex++];
 						priceStampData.stampCentroid = new Vector2(132f, 116f);
 						// The tap area is twice the stamp texture's size in each direction and
 						// centred on stampPos, because the stamp is drawn around its centroid.
 						priceStampData.tapArea = new Rectangle((int)priceStampData.stampPos.X - this.stampTexture.Width, (int)priceStampData.stampPos.Y - this.stampTexture.Height, this.stampTexture.Width * 2, this.stampTexture.Height * 2);
-						switch (current)
+						switch (store)
 						{
 						case IAPStore.Fortumo:
 							priceStampData.storeIcon = this.content.Load<Texture2D>("graphics/fortumoplaybox");
@@ -354,7 +354,7 @@ namespace MatchRemoveGame2NameSpace.Screens
 							priceStampData.storeIconCentroid = new Vector2((float)priceStampData.storeIcon.Bounds.Center.X, (float)priceStampData.storeIcon.Bounds.Center.Y);
 						}
 						this.stampList.Add(priceStampData);
-						iAPStore |= current;
+						iAPStore |= store;
 					}
 				}
 				this.labelTapArea = new Rectangle((int)(10f - base.ScreenManager.xOffset), (int)(300f - base.ScreenManager.yOffset), 460, 150);
@@ -397,12 +397,12 @@ namespace MatchRemoveGame2NameSpace.Screens
 				this.stampTexture.Dispose();
 				this.stampTexture = null;
 			}
-			foreach (PurchaseScreen.PriceStampData current in this.stampList)
+			foreach (PurchaseScreen.PriceStampData stamp in this.stampList)
 			{
-				if (current.storeIcon != null)
+				if (stamp.storeIcon != null)
 				{
-					current.storeIcon.Dispose();
-					current.storeIcon = null;
+					stamp.storeIcon.Dispose();
+					stamp.storeIcon = null;
 				}
 			}
 			this.content.Unload();
@@ -442,17 +442,17 @@ namespace MatchRemoveGame2NameSpace.Screens
 			{
 				this.OnCancel();
 			}
-			foreach (GestureSample current in input.Gestures)
+			foreach (GestureSample gesture in input.Gestures)
 			{
 				iAPStore = IAPStore.None;
 				flag = false;
-				if (current.GestureType == GestureType.Tap)
+				if (gesture.GestureType == GestureType.Tap)
 				{
 					Point point = default(Point);
 					// The tap is mapped from screen pixels into the layout's coordinate space
 					// before hit-testing.
-					point.X = (int)(((float)current.Position.X - base.ScreenManager.InputTranslate.X) * base.ScreenManager.SimpleInputScaleX());
-					point.Y = (int)(((float)current.Position.Y - base.ScreenManager.InputTranslate.Y) * base.ScreenManager.SimpleInputScaleY());
+					point.X = (int)((gesture.Position.X - base.ScreenManager.InputTranslate.X) * base.ScreenManager.SimpleInputScaleX());
+					point.Y = (int)((gesture.Position.Y - base.ScreenManager.InputTranslate.Y) * base.ScreenManager.SimpleInputScaleY());
 					// A tap on the close button exits at once and the remaining gestures are
 					// skipped.
 					if (this.cancelTapArea.Contains(point))
@@ -535,8 +535,7 @@ namespace MatchRemoveGame2NameSpace.Screens
 					// Leftover time is discarded rather than carried over, so one long frame
 					// advances at most the states whose duration is already zero.
 					this.actionElapsedTime = 0;
-					PurchaseScreen.ActionState actionState = this.actionState;
-					switch (actionState)
+					switch (this.actionState)
 					{
 					case PurchaseScreen.ActionState.PreAction:
 						if (this.showStamps)
@@ -550,22 +549,22 @@ namespace MatchRemoveGame2NameSpace.Screens
 						break;
 					case PurchaseScreen.ActionState.ReadyToShowStamp:
 					{
-						int num = 0;
+						int activeStampCount = 0;
 						this.trembleScreen = false;
-						foreach (PurchaseScreen.PriceStampData current in this.stampList)
+						foreach (PurchaseScreen.PriceStampData stamp in this.stampList)
 						{
-							if (current.state == PurchaseScreen.PriceStampState.PriceReceived && current.priceString != null)
+							if (stamp.state == PurchaseScreen.PriceStampState.PriceReceived && stamp.priceString != null)
 							{
 								this.actionState = PurchaseScreen.ActionState.StampSoundPlaying;
-								current.state = PurchaseScreen.PriceStampState.SoundPlaying;
+								stamp.state = PurchaseScreen.PriceStampState.SoundPlaying;
 								break;
 							}
-							if (current.state == PurchaseScreen.PriceStampState.Active)
+							if (stamp.state == PurchaseScreen.PriceStampState.Active)
 							{
-								num++;
+								activeStampCount++;
 							}
 						}
-						if (num == this.stampList.Count)
+						if (activeStampCount == this.stampList.Count)
 						{
 							this.actionState = PurchaseScreen.ActionState.Idle;
 						}
@@ -581,11 +580,11 @@ namespace MatchRemoveGame2NameSpace.Screens
 						this.actionState = PurchaseScreen.ActionState.StampVisualActivated;
 						break;
 					case PurchaseScreen.ActionState.StampVisualActivated:
-						foreach (PurchaseScreen.PriceStampData current2 in this.stampList)
+						foreach (PurchaseScreen.PriceStampData stamp in this.stampList)
 						{
-							if (current2.state == PurchaseScreen.PriceStampState.SoundPlaying)
+							if (stamp.state == PurchaseScreen.PriceStampState.SoundPlaying)
 							{
-								current2.state = PurchaseScreen.PriceStampState.Active;
+								stamp.state = PurchaseScreen.PriceStampState.Active;
 								break;
 							}
 						}
@@ -605,76 +604,76 @@ namespace MatchRemoveGame2NameSpace.Screens
 		public override void Draw(GameTime gameTime)
 		{
 			Viewport viewport = base.ScreenManager.GraphicsDevice.Viewport;
-			Rectangle sourceRectangle = new Rectangle(0, 0, viewport.Width, viewport.Height);
+			Rectangle fullscreen = new Rectangle(0, 0, viewport.Width, viewport.Height);
 			SpriteBatch spriteBatch = base.ScreenManager.SpriteBatch;
 			SpriteBatch spriteBatch_back = base.ScreenManager.SpriteBatch_back;
 			Color color;
-			Color color2;
-			Color color3;
+			Color textColor;
+			Color priceColor;
 			Matrix scale = base.ScreenManager.Scale;
-			int num = 0;
-			int num2 = 0;
+			int shakeX = 0;
+			int shakeY = 0;
 			if (this.trembleScreen)
 			{
 				// Random.Next excludes its upper bound, so the shake runs from -5 to 4 pixels on
 				// each axis.
-				num = this.rand.Next(-5, 5);
-				num2 = this.rand.Next(-5, 5);
-				scale.M41 += (float)num;
-				scale.M42 += (float)num2;
+				shakeX = this.rand.Next(-5, 5);
+				shakeY = this.rand.Next(-5, 5);
+				scale.M41 += (float)shakeX;
+				scale.M42 += (float)shakeY;
 			}
 			// A popup fades with premultiplied alpha and stays see-through. A full screen instead
 			// fades its colours towards black.
 			if (base.IsPopup)
 			{
 				color = Color.White * base.TransitionAlpha;
-				color2 = new Color(200, 69, 41) * base.TransitionAlpha;
-				color3 = new Color(20, 20, 20) * base.TransitionAlpha;
+				textColor = new Color(200, 69, 41) * base.TransitionAlpha;
+				priceColor = new Color(20, 20, 20) * base.TransitionAlpha;
 			}
 			else
 			{
 				color = new Color(base.TransitionAlpha, base.TransitionAlpha, base.TransitionAlpha);
-				color2 = new Color(200f * base.TransitionAlpha / 255f, 69f * base.TransitionAlpha / 255f, 41f * base.TransitionAlpha / 255f);
-				color3 = new Color(20f * base.TransitionAlpha / 255f, 20f * base.TransitionAlpha / 255f, 20f * base.TransitionAlpha / 255f);
+				textColor = new Color(200f * base.TransitionAlpha / 255f, 69f * base.TransitionAlpha / 255f, 41f * base.TransitionAlpha / 255f);
+				priceColor = new Color(20f * base.TransitionAlpha / 255f, 20f * base.TransitionAlpha / 255f, 20f * base.TransitionAlpha / 255f);
 			}
 			if (this.backgroundTexture != null)
 			{
 				// A strip of the background with the viewport's aspect ratio is cut from the
 				// centre. Example: a 480x800 viewport (ratio 0.6) on a 768x1024 texture takes a
 				// strip 614.4 wide starting at 76.8. The tremble offset shifts this strip too.
-				float num3 = (float)viewport.Width / (float)viewport.Height;
-				float num4 = (float)this.backgroundTexture.Height * num3;
-				float num5 = ((float)this.backgroundTexture.Width - num4) / 2f;
-				Rectangle value = new Rectangle((int)num5 - num, 0 - num2, (int)num4, this.backgroundTexture.Height);
+				float aspectRatio = (float)viewport.Width / (float)viewport.Height;
+				float stripWidth = (float)this.backgroundTexture.Height * aspectRatio;
+				float stripX = ((float)this.backgroundTexture.Width - stripWidth) / 2f;
+				Rectangle sourceRectangle = new Rectangle((int)stripX - shakeX, 0 - shakeY, (int)stripWidth, this.backgroundTexture.Height);
 				spriteBatch_back.Begin(SpriteSortMode.Immediate, BlendState.AlphaBlend);
-				spriteBatch_back.Draw(this.backgroundTexture, sourceRectangle, new Rectangle?(value), color, 0f, Vector2.Zero, SpriteEffects.None, 1f);
+				spriteBatch_back.Draw(this.backgroundTexture, fullscreen, new Rectangle?(sourceRectangle), color, 0f, Vector2.Zero, SpriteEffects.None, 1f);
 				spriteBatch_back.End();
 			}
 			spriteBatch.Begin(SpriteSortMode.Immediate, null, null, null, null, null, new Matrix?(scale));
 			if (this.titleString != null)
 			{
-				spriteBatch.DrawString(this.font, this.titleString, this.titlePos, color2, 0.02f, new Vector2(0f, 0f), this.titleScale, SpriteEffects.None, 0.3f);
+				spriteBatch.DrawString(this.font, this.titleString, this.titlePos, textColor, 0.02f, new Vector2(0f, 0f), this.titleScale, SpriteEffects.None, 0.3f);
 			}
 			if (this.descriptionString != null)
 			{
-				spriteBatch.DrawString(this.font, this.descriptionString, this.descriptionPos, color2, 0.02f, new Vector2(0f, 0f), this.descriptionScale, SpriteEffects.None, 0.3f);
+				spriteBatch.DrawString(this.font, this.descriptionString, this.descriptionPos, textColor, 0.02f, new Vector2(0f, 0f), this.descriptionScale, SpriteEffects.None, 0.3f);
 			}
 			if (this.buttonTexture != null)
 			{
 				spriteBatch.Draw(this.buttonTexture, this.buttonPos, new Rectangle?(this.buttonTexture.Bounds), color, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0.2f);
 			}
-			foreach (PurchaseScreen.PriceStampData current in this.stampList)
+			foreach (PurchaseScreen.PriceStampData stamp in this.stampList)
 			{
 				// A stamp is drawn only once the state machine has made it Active and it holds a
 				// price.
-				if (current.state == PurchaseScreen.PriceStampState.Active && this.stampTexture != null && current.priceString != null)
+				if (stamp.state == PurchaseScreen.PriceStampState.Active && this.stampTexture != null && stamp.priceString != null)
 				{
-					spriteBatch.Draw(this.stampTexture, current.stampPos, new Rectangle?(this.stampTexture.Bounds), color, 0f, current.stampCentroid, 1f, SpriteEffects.None, 0.2f);
-					if (current.storeIcon != null)
+					spriteBatch.Draw(this.stampTexture, stamp.stampPos, new Rectangle?(this.stampTexture.Bounds), color, 0f, stamp.stampCentroid, 1f, SpriteEffects.None, 0.2f);
+					if (stamp.storeIcon != null)
 					{
-						spriteBatch.Draw(current.storeIcon, current.stampPos, new Rectangle?(current.storeIcon.Bounds), color, Global.DegreesToRadians(-30f), current.storeIconCentroid, 1.18f, SpriteEffects.None, 0.15f);
+						spriteBatch.Draw(stamp.storeIcon, stamp.stampPos, new Rectangle?(stamp.storeIcon.Bounds), color, Global.DegreesToRadians(-30f), stamp.storeIconCentroid, 1.18f, SpriteEffects.None, 0.15f);
 					}
-					spriteBatch.DrawString(this.priceFont, current.priceString, current.stampPos, color3, Global.DegreesToRadians(-30f), current.priceCentroid, current.priceScale, SpriteEffects.None, 0.1f);
+					spriteBatch.DrawString(this.priceFont, stamp.priceString, stamp.stampPos, priceColor, Global.DegreesToRadians(-30f), stamp.priceCentroid, stamp.priceScale, SpriteEffects.None, 0.1f);
 				}
 			}
 			spriteBatch.End();
@@ -697,40 +696,40 @@ namespace MatchRemoveGame2NameSpace.Screens
 					this.priceString = this.FormatPriceString(unformattedPrice, this.priceFont);
 					if (this.priceString != null && this.priceString != "")
 					{
-						foreach (PurchaseScreen.PriceStampData current in this.stampList)
+						foreach (PurchaseScreen.PriceStampData stamp in this.stampList)
 						{
 							// Only a stamp still waiting for its price accepts it, so a repeated
 							// price event for the same store changes nothing.
-							if (current.storeID == productEvent.eventStoreID && current.state == PurchaseScreen.PriceStampState.PriceRequested)
+							if (stamp.storeID == productEvent.eventStoreID && stamp.state == PurchaseScreen.PriceStampState.PriceRequested)
 							{
-								current.priceString = this.priceString;
-								if (current.storeIcon != null)
+								stamp.priceString = this.priceString;
+								if (stamp.storeIcon != null)
 								{
-									Vector2 vector = this.priceFont.MeasureString(this.priceString);
+									Vector2 priceSize = this.priceFont.MeasureString(this.priceString);
 									// Price text is shrunk to fit about 65% of the icon width and
 									// 70% of its height, never enlarged, then raised by the same
 									// 1.18 used to draw the icon. Example: icon 100x60 and text
 									// 200x40 give x = 0.325 and y = 1, so the scale is (0.325, 1)
 									// * 1.18 = (0.3835, 1.18).
-									float x = Math.Min((float)current.storeIcon.Width * 0.65f / vector.X, 1f);
-									float y = Math.Min((float)current.storeIcon.Height * 0.7f / vector.Y, 1f);
-									Vector2 vector2 = new Vector2(Math.Min(x, y), y);
-									vector2 *= 1.18f;
-									current.priceScale = vector2;
-									float num = (float)current.storeIcon.Width * 1.1f;
-									float num2 = (float)((float)vector.X * vector2.X);
+									float x = Math.Min((float)stamp.storeIcon.Width * 0.65f / priceSize.X, 1f);
+									float y = Math.Min((float)stamp.storeIcon.Height * 0.7f / priceSize.Y, 1f);
+									Vector2 priceScale = new Vector2(Math.Min(x, y), y);
+									priceScale *= 1.18f;
+									stamp.priceScale = priceScale;
+									float scaledIconWidth = (float)stamp.storeIcon.Width * 1.1f;
+									float priceTextWidth = priceSize.X * priceScale.X;
 									// The origin is divided by the scale because SpriteBatch
 									// applies the origin in unscaled text space. This keeps the
 									// text's placement inside the rotated icon fixed whatever the
 									// scale is.
-									current.priceCentroid = new Vector2(current.storeIconCentroid.X - num + num2 + 10f, current.storeIconCentroid.Y + 5f) / vector2;
+									stamp.priceCentroid = new Vector2(stamp.storeIconCentroid.X - scaledIconWidth + priceTextWidth + 10f, stamp.storeIconCentroid.Y + 5f) / priceScale;
 								}
 								else
 								{
-									current.priceScale = Vector2.One;
-									current.priceCentroid = -1f * Global.GetStringDrawPosition(this.priceString, this.priceFont);
+									stamp.priceScale = Vector2.One;
+									stamp.priceCentroid = -1f * Global.GetStringDrawPosition(this.priceString, this.priceFont);
 								}
-								current.state = PurchaseScreen.PriceStampState.PriceReceived;
+								stamp.state = PurchaseScreen.PriceStampState.PriceReceived;
 								break;
 							}
 						}
@@ -755,11 +754,11 @@ namespace MatchRemoveGame2NameSpace.Screens
 
 		private string FormatPriceString(string unformattedPrice, SpriteFont priceFont)
 		{
-			string text = "";
+			string formattedPrice = "";
 			if (unformattedPrice != null)
 			{
 				ReadOnlyCollection<char> characters = priceFont.Characters;
-				bool flag = false;
+				bool previousDropped = false;
 				for (int i = 0; i < unformattedPrice.Length; i++)
 				{
 					char c = unformattedPrice[i];
@@ -771,29 +770,29 @@ namespace MatchRemoveGame2NameSpace.Screens
 					}
 					if (characters.Contains(c))
 					{
-						if (c == '.' && flag)
+						if (c == '.' && previousDropped)
 						{
-							flag = true;
+							previousDropped = true;
 						}
 						else
 						{
-							text += c;
-							flag = false;
+							formattedPrice += c;
+							previousDropped = false;
 						}
 					}
 					else
 					{
-						flag = true;
+						previousDropped = true;
 					}
 				}
 				// Only spaces are trimmed, which leaves no leading gap where a dropped symbol
 				// stood before a space.
-				text = text.Trim(new char[]
+				formattedPrice = formattedPrice.Trim(new char[]
 				{
 					' '
 				});
 			}
-			return text;
+			return formattedPrice;
 		}
 	}
 }

@@ -315,9 +315,9 @@ namespace MatchRemoveGame2NameSpace.Screens
                     priceMaxBound *= priceData.iconScale;
                     priceData.priceScale = priceMaxBound;
                     float iconWidth = priceData.icon.Width * priceData.iconScale.X;
-                    float priceTextWidth = (float)priceTextMeasure.X * priceData.priceScale.X;
+                    float priceTextWidth = priceTextMeasure.X * priceData.priceScale.X;
                     float iconHeight = priceData.icon.Height * priceData.iconScale.Y;
-                    float priceTextHeight = (float)priceTextMeasure.Y * priceData.priceScale.Y;
+                    float priceTextHeight = priceTextMeasure.Y * priceData.priceScale.Y;
                     priceData.priceCentroid = new Vector2(
                         priceData.iconCentroid.X - priceData.icon.Width + priceTextWidth + 10,
                         -2 + priceData.iconCentroid.Y) / priceMaxBound;
@@ -339,9 +339,9 @@ namespace MatchRemoveGame2NameSpace.Screens
                 priceMaxBound *= priceData.iconScale;
                 priceData.priceScale = priceMaxBound;
                 float iconWidth = priceData.icon.Width * priceData.iconScale.X;
-                float priceTextWidth = (float)priceTextMeasure.X * priceData.priceScale.X;
+                float priceTextWidth = priceTextMeasure.X * priceData.priceScale.X;
                 float iconHeight = priceData.icon.Height * priceData.iconScale.Y;
-                float priceTextHeight = (float)priceTextMeasure.Y * priceData.priceScale.Y;
+                float priceTextHeight = priceTextMeasure.Y * priceData.priceScale.Y;
                 priceData.priceCentroid = new Vector2(
                     priceData.iconCentroid.X - priceData.icon.Width + priceTextWidth + 10,
                     -2 + priceData.iconCentroid.Y) / priceMaxBound;

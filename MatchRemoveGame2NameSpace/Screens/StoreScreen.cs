@@ -75,7 +75,7 @@ namespace MatchRemoveGame2NameSpace.Screens
             {
                 // Vertical position of the next button; each added button moves it down by
                 // START_BUTTON_DISTANCE + 10.
-                float i = START_BUTTON_DISTANCE;
+                float buttonY = START_BUTTON_DISTANCE;
 
                 purchaseManager = ScreenManager.Game.Services.GetService(typeof(IPurchaseManager)) as IPurchaseManager;
                 IAPStore store = purchaseManager.GetAvailableStores();
@@ -116,7 +116,7 @@ namespace MatchRemoveGame2NameSpace.Screens
 
                 MenuButtons.Clear();
 
-                unlimitedHintsButton = new StoreItemButton(ScreenManager.Game, StoreItemButton.Type.TitleDescriptionPriceBoxes, new Vector2(252, i), 450, 140, Global.DegreesToRadians(2));
+                unlimitedHintsButton = new StoreItemButton(ScreenManager.Game, StoreItemButton.Type.TitleDescriptionPriceBoxes, new Vector2(252, buttonY), 450, 140, Global.DegreesToRadians(2));
                 unlimitedHintsButton.SetBackground(buttonBackground_NoBorder);
                 unlimitedHintsButton.SetTitle(Localization.String_Purchase_HintsTitle.ToUpper(), font, textColor);
                 unlimitedHintsButton.SetDescription(Localization.String_Purchase_HintsDescription.ToUpper(), font, textColor);
@@ -136,9 +136,9 @@ namespace MatchRemoveGame2NameSpace.Screens
 
                 unlimitedHintsButton.Tapped += hintsButton_Tapped;
                 MenuButtons.Add(unlimitedHintsButton);
-                i += START_BUTTON_DISTANCE + 10;
+                buttonY += START_BUTTON_DISTANCE + 10;
 
-                unrestrictedLevelsButton = new StoreItemButton(ScreenManager.Game, StoreItemButton.Type.TitleDescriptionPriceBoxes, new Vector2(230, i), 450, 140, Global.DegreesToRadians(-1));
+                unrestrictedLevelsButton = new StoreItemButton(ScreenManager.Game, StoreItemButton.Type.TitleDescriptionPriceBoxes, new Vector2(230, buttonY), 450, 140, Global.DegreesToRadians(-1));
                 unrestrictedLevelsButton.SetBackground(buttonBackground_NoBorder);
                 unrestrictedLevelsButton.SetTitle(Localization.String_Purchase_LevelsTitle.ToUpper(), font, textColor);
                 unrestrictedLevelsButton.SetDescription(Localization.String_Purchase_LevelsDescription.ToUpper(), font, textColor);
@@ -155,14 +155,14 @@ namespace MatchRemoveGame2NameSpace.Screens
                 
                 unrestrictedLevelsButton.Tapped += levelsButton_Tapped;
                 MenuButtons.Add(unrestrictedLevelsButton);
-                i += START_BUTTON_DISTANCE + 10;
+                buttonY += START_BUTTON_DISTANCE + 10;
 
                 // The social button appears when the follow is already done, so it can show
                 // "liked", or while unlocked levels are still below the maximum. Otherwise it is
                 // left out and facebookButton stays null.
                 if (levelHandler.getScoreList().fb_like == PhoneConstants.FB_SUCCESSED || levelHandler.getScoreList().unlockedLevels < PhoneConstants.MAX_UNLOCKED_LEVELS)
                 {
-                    facebookButton = new StoreItemButton(ScreenManager.Game, StoreItemButton.Type.TitleDescriptionPrice, new Vector2(244, i), 450, 140, Global.DegreesToRadians(-3));
+                    facebookButton = new StoreItemButton(ScreenManager.Game, StoreItemButton.Type.TitleDescriptionPrice, new Vector2(244, buttonY), 450, 140, Global.DegreesToRadians(-3));
                     facebookButton.SetBackground(buttonBackground);
                     facebookButton.SetTitle(Localization.String_Purchase_FBTitle.ToUpper(), font, textColor);
                     facebookButton.SetDescription(Localization.String_Purchase_FBDescription.ToUpper(), font, textColor);
@@ -176,7 +176,7 @@ namespace MatchRemoveGame2NameSpace.Screens
                     }
                     facebookButton.Tapped += facebookButton_Tapped;
                     MenuButtons.Add(facebookButton);
-                    i += START_BUTTON_DISTANCE + 10;
+                    buttonY += START_BUTTON_DISTANCE + 10;
                 }
             }
 
